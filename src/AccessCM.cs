@@ -13,13 +13,10 @@ using Microsoft.Vbe.Interop;
 
 using Ionic.Zip;
 
-using Diff;
-
 using WeldeniaCustom;
 using Window = WeldeniaCustom.Window;
 
 using Check;
-using Check.Properties;
 
 using AccessCM2007.CheckObject;
 
@@ -894,8 +891,7 @@ namespace AccessCM2007
                     new Guid("73A4C9C1-D68D-11D0-98BF-00A0C90DC8D9");
             // create an access application type
             Microsoft.Office.Interop.Access.Application accessApp = 
-                (Microsoft.Office.Interop.Access.Application) 
-                Activator.CreateInstance(Type.GetTypeFromCLSID(accessClassId));
+                new Microsoft.Office.Interop.Access.Application();
             accessApp.Visible = true;
             accessApp.OpenCurrentDatabase(_filepath, false, m_lstSourceInfo[_index].Password);
 
@@ -916,8 +912,7 @@ namespace AccessCM2007
                     new Guid("73A4C9C1-D68D-11D0-98BF-00A0C90DC8D9");
                 // create an access application type
                 Microsoft.Office.Interop.Access.Application accessApp =
-                    (Microsoft.Office.Interop.Access.Application)
-                    Activator.CreateInstance(Type.GetTypeFromCLSID(accessClassId));
+                    new Microsoft.Office.Interop.Access.Application();
                 if (accessApp == null)
                     throw new ProgramNotInstalledException(EXCEPTION_MSG_NO_PROGRAM_INSTALLED);
 
@@ -949,8 +944,7 @@ namespace AccessCM2007
                     new Guid("73A4C9C1-D68D-11D0-98BF-00A0C90DC8D9");
                 // create an access application type
                 Microsoft.Office.Interop.Access.Application accessApp =
-                    (Microsoft.Office.Interop.Access.Application)
-                    Activator.CreateInstance(Type.GetTypeFromCLSID(accessClassId));
+                    new Microsoft.Office.Interop.Access.Application();
                 accessApp.AutomationSecurity = MsoAutomationSecurity.msoAutomationSecurityForceDisable;
 
                 return accessApp;

@@ -1,4 +1,5 @@
 using WeldeniaCustom;
+using Check;
 using System;
 
 namespace AccessCM2007.CheckObject
