@@ -142,6 +142,30 @@ namespace AccessCMTests
         }
 
         [Fact]
+        public void ControlEvents_RunMacrosAndFocusEvents()
+        {
+            XElement data = Data("매크로",
+                Item("매크로", 1, Cond("CanWorkControlEventInForm", "고객관리", "cmd매크로", "OnClick", "폼 열기", "주문관리")),
+                Item("포함된 매크로", 1, Cond("CanWorkControlEventInForm", "고객관리", "cmd포함", "OnClick", "폼 열기", "주문관리")),
+                Item("포커스", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunControlEvent", "고객관리", "txt메모", "OnGotFocus")));
+
+            using (TempSet set = new TempSet(data))
+            {
+                CheckResultItem result = set.Grade(db =>
+                {
+                    db.Named("Control", "cmd포함").SetAttributeValue("OnClickEmMacro", "DoCmd.OpenReport \"고객보고서\"");
+                    db.EditModule("고객관리", "s = \"메모\"", "Err.Raise 13");
+                });
+
+                result.Passed("매크로", 1);
+                result.Failed("포함된 매크로", "주문관리 폼이 열리지 않았습니다.");
+                Assert.StartsWith("txt메모 컨트롤의 OnGotFocus 이벤트를 실행하는 과정에서 오류가 발생했습니다.\r\n오류 내용: 런타임 오류 '13'", result.Find("포커스").Description);
+            }
+        }
+
+        [Fact]
         public void Scenario_RunsItsActionsInTurn_SelectsTheBoundValue_AndAnEventErrorFailsWithItsMessage()
         {
             XElement data = Data("시나리오",
