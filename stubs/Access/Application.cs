@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Access.Dao;
 using Microsoft.Vbe.Interop;
@@ -28,14 +29,14 @@ namespace Microsoft.Office.Interop.Access
         internal readonly object Sync = new object();
         readonly IntPtr main;
         readonly VBE vbe;
-        DatabaseFile file;
         Database db;
         internal readonly List<DocDef> Defs = new List<DocDef>();
         /// <summary>열린 폼과 보고서, 연 순서.</summary>
         internal readonly List<OpenDoc> OpenDocs = new List<OpenDoc>();
         /// <summary>Screen의 활성 폼/보고서.</summary>
         internal OpenDoc ActiveDoc;
-        readonly List<KeyValuePair<string, string>> macros = new List<KeyValuePair<string, string>>();
+        /// <summary>매크로 이름 -> 본문.</summary>
+        readonly Dictionary<string, string> macros = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public Application()
         {
@@ -45,7 +46,6 @@ namespace Microsoft.Office.Interop.Access
             Engine = new VbaEngine(this);
             DoCmd = new DoCmd(this);
             Screen = new Screen(this);
-            AutomationSecurity = MsoAutomationSecurity.msoAutomationSecurityLow;
         }
 
         internal VbaEngine Engine { get; private set; }
@@ -60,25 +60,21 @@ namespace Microsoft.Office.Interop.Access
 
         public MsoAutomationSecurity AutomationSecurity { get; set; }
 
+        /// <summary>대체 데이터베이스가 아니면 COMException(3343), 암호가 틀리면 3031.</summary>
         public override void OpenCurrentDatabase(string filepath, bool Exclusive = false, string bstrPassword = "")
         {
+            DatabaseFile f = DatabaseFile.Load(filepath);
+            if (f == null)
+                throw Lookup.Error(3343, "'" + filepath + "'은(는) 인식할 수 없는 데이터베이스 형식입니다.");
+            if (!f.Accepts(bstrPassword ?? ""))
+                throw Lookup.Error(3031, "암호가 올바르지 않습니다.");
             lock (Sync)
             {
-                if (file != null)
-                    throw Lookup.Error(7867, "이미 데이터베이스가 열려 있습니다.");
-                DatabaseFile f = DatabaseFile.Load(filepath);
-                if (f == null)
-                    throw File.Exists(filepath)
-                        ? Lookup.Error(3343, "'" + filepath + "'은(는) 인식할 수 없는 데이터베이스 형식입니다.")
-                        : Lookup.Error(7866, "'" + filepath + "' 데이터베이스를 열 수 없습니다. 파일이 없습니다.");
-                if (!f.Accepts(bstrPassword ?? ""))
-                    throw Lookup.Error(3031, "암호가 올바르지 않습니다.");
-
-                db = new Database(f, () => { lock (Sync) return macros.Select(m => m.Key).ToList(); });
-                file = f;
+                db = new Database(f, () => { lock (Sync) return macros.Keys.ToList(); });
                 Defs.AddRange(f.Forms.Select(e => new DocDef(e, false)));
                 Defs.AddRange(f.Reports.Select(e => new DocDef(e, true)));
-                macros.AddRange(f.Macros.Select(e => new KeyValuePair<string, string>(DatabaseFile.NameOf(e), e.Value)));
+                foreach (XElement m in f.Macros)
+                    macros[DatabaseFile.NameOf(m)] = m.Value;
             }
             vbe.SetFileName(filepath.Substring(filepath.LastIndexOfAny(new[] { '/', '\\' }) + 1));
         }
@@ -87,8 +83,6 @@ namespace Microsoft.Office.Interop.Access
         {
             lock (Sync)
             {
-                foreach (OpenDoc d in OpenDocs)
-                    d.Closed = true;
                 OpenDocs.Clear();
                 ActiveDoc = null;
                 Defs.Clear();
@@ -96,7 +90,6 @@ namespace Microsoft.Office.Interop.Access
                 if (db != null)
                     db.Close();
                 db = null;
-                file = null;
             }
         }
 
@@ -116,10 +109,12 @@ namespace Microsoft.Office.Interop.Access
             }
         }
 
+        /// <summary>없으면 null.</summary>
         internal string MacroText(string name)
         {
+            string text;
             lock (Sync)
-                return macros.Where(m => Lookup.Same(m.Key, name)).Select(m => m.Value).FirstOrDefault();
+                return macros.TryGetValue(name, out text) ? text : null;
         }
 
         /// <summary>acMacro만: 파일 내용(UTF-8, BOM 가능)이 ObjectName 매크로가 된다.</summary>
@@ -129,12 +124,7 @@ namespace Microsoft.Office.Interop.Access
                 throw Lookup.Error(2486, "이 개체 형식은 텍스트에서 불러올 수 없습니다.");
             string text = File.ReadAllText(FileName, Encoding.UTF8);
             lock (Sync)
-            {
-                if (file == null)
-                    throw Lookup.Error(2486, "열린 데이터베이스가 없습니다.");
-                macros.RemoveAll(m => Lookup.Same(m.Key, ObjectName));
-                macros.Add(new KeyValuePair<string, string>(ObjectName, text));
-            }
+                macros[ObjectName] = text;
         }
 
         public DoCmd DoCmd { get; private set; }
@@ -146,7 +136,7 @@ namespace Microsoft.Office.Interop.Access
             get
             {
                 lock (Sync)
-                    return new Forms(OpenDocs.Where(d => !d.Def.IsReport).Select(d => (Form)d.Owner).ToList());
+                    return new Forms(OpenDocs.Select(d => d.Owner).OfType<Form>().ToList());
             }
         }
 
@@ -155,7 +145,7 @@ namespace Microsoft.Office.Interop.Access
             get
             {
                 lock (Sync)
-                    return new Reports(OpenDocs.Where(d => d.Def.IsReport).Select(d => (Report)d.Owner).ToList());
+                    return new Reports(OpenDocs.Select(d => d.Owner).OfType<Report>().ToList());
             }
         }
 
@@ -169,10 +159,10 @@ namespace Microsoft.Office.Interop.Access
             return Engine.Run(Procedure);
         }
 
+        /// <summary>앞의 '='는 VBA 엔진이 무시한다.</summary>
         public dynamic Eval(string StringExpr)
         {
-            string e = (StringExpr ?? "").Trim();
-            return Engine.Eval(e.StartsWith("=") ? e.Substring(1) : e);
+            return Engine.Eval(StringExpr);
         }
 
         /// <summary>데이터베이스를 닫고 이 Access의 창을 모두 없앤다.</summary>
@@ -205,7 +195,6 @@ namespace Microsoft.Office.Interop.Access
         }
 
         public int Count { get { return items.Count; } }
-        public AccessObject this[object index] { get { return Lookup.Find(items, index, x => x.Name, 2467, "개체"); } }
         public IEnumerator<AccessObject> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
@@ -216,7 +205,7 @@ namespace Microsoft.Office.Interop.Access
         public string Name { get; private set; }
     }
 
-    /// <summary>활성 폼/보고서와 그 안에서 포커스를 가진 컨트롤.</summary>
+    /// <summary>활성 폼/보고서에서 포커스를 가진 컨트롤.</summary>
     public class Screen
     {
         readonly Application app;
@@ -232,20 +221,6 @@ namespace Microsoft.Office.Interop.Access
                     if (app.ActiveDoc == null || app.ActiveDoc.Focused == null)
                         throw Lookup.Error(2474, "활성 컨트롤이 없습니다.");
                     return app.ActiveDoc.Focused;
-                }
-            }
-        }
-
-        public Form ActiveForm
-        {
-            get
-            {
-                lock (app.Sync)
-                {
-                    Form f = app.ActiveDoc == null ? null : app.ActiveDoc.Owner as Form;
-                    if (f == null)
-                        throw Lookup.Error(2475, "활성 폼이 없습니다.");
-                    return f;
                 }
             }
         }

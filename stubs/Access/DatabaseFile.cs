@@ -14,7 +14,6 @@ namespace StandIn
     /// <summary>대체 데이터베이스 파일(XML)의 내용.</summary>
     internal class DatabaseFile
     {
-        internal string FileName;
         /// <summary>null이면 암호 없음.</summary>
         internal string Password;
         internal List<XElement> Tables, Queries, Relations, Forms, Reports, Macros;
@@ -22,17 +21,16 @@ namespace StandIn
         /// <summary>파일이 없거나 루트가 Database인 XML이 아니면 null.</summary>
         internal static DatabaseFile Load(string path)
         {
-            XDocument doc;
+            XElement root;
             try
             {
                 using (FileStream fs = File.OpenRead(path))
-                    doc = XDocument.Load(fs);
+                    root = XDocument.Load(fs).Root;
             }
             catch (Exception)
             {
                 return null;
             }
-            XElement root = doc.Root;
             if (root == null || root.Name.LocalName != "Database")
                 return null;
 
@@ -40,7 +38,6 @@ namespace StandIn
             Func<string, List<XElement>> all = n => root.Elements(n).ToList();
             return new DatabaseFile
             {
-                FileName = path,
                 Password = string.IsNullOrEmpty(pw) ? null : pw,
                 Tables = all("Table"), Queries = all("Query"), Relations = all("Relation"),
                 Forms = all("Form"), Reports = all("Report"), Macros = all("Macro"),
@@ -53,22 +50,17 @@ namespace StandIn
             return Password == null || Password == password;
         }
 
-        /// <summary>"True"/"False" -> bool, 정수 -> Int32, 나머지 -> string.</summary>
-        internal static object ParseValue(string s)
+        /// <summary>요소의 모든 특성을 (이름, 값)으로: "True"/"False" -> bool, 정수 -> Int32, 나머지 -> string.</summary>
+        internal static IEnumerable<KeyValuePair<string, object>> PropertiesOf(XElement e)
         {
-            if (s == "True") return true;
-            if (s == "False") return false;
-            int i;
-            if (s.Length > 0 && s.TrimStart('-').All(char.IsDigit)
-                && int.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out i))
-                return i;
-            return s;
-        }
-
-        /// <summary>요소의 모든 특성을 (이름, 값) 목록으로.</summary>
-        internal static List<KeyValuePair<string, object>> PropertiesOf(XElement e)
-        {
-            return e.Attributes().Select(a => new KeyValuePair<string, object>(a.Name.LocalName, ParseValue(a.Value))).ToList();
+            return e.Attributes().Select(a =>
+            {
+                string s = a.Value;
+                int i;
+                object v = s == "True" ? true : s == "False" ? false
+                    : int.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out i) ? (object)i : s;
+                return new KeyValuePair<string, object>(a.Name.LocalName, v);
+            });
         }
 
         internal static string NameOf(XElement e)
@@ -91,22 +83,13 @@ namespace StandIn
             return new COMException(message, unchecked((int)0x800A0000) | number);
         }
 
-        /// <summary>index: 이름(string) 또는 0부터의 번호.</summary>
-        internal static T Find<T>(IList<T> items, object index, Func<T, string> name, int error, string what)
+        /// <summary>index: 이름(string) 또는 0부터의 번호. 없으면 COMException(error).</summary>
+        internal static T Find<T>(List<T> items, object index, Func<T, string> name, int error)
         {
             string s = index as string;
-            if (s != null)
-            {
-                foreach (T item in items)
-                    if (Same(name(item), s))
-                        return item;
-                throw Error(error, string.Format("{0} '{1}'을(를) 찾을 수 없습니다.", what, s));
-            }
-            int i;
-            try { i = Convert.ToInt32(index, CultureInfo.InvariantCulture); }
-            catch (Exception) { throw Error(error, what + " 인덱스가 잘못되었습니다."); }
+            int i = s != null ? items.FindIndex(x => Same(name(x), s)) : Convert.ToInt32(index);
             if (i < 0 || i >= items.Count)
-                throw Error(error, string.Format("{0} 번호 {1}이(가) 범위를 벗어났습니다.", what, i));
+                throw Error(error, string.Format("'{0}' 항목을 찾을 수 없습니다.", index));
             return items[i];
         }
     }

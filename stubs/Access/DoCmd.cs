@@ -62,47 +62,37 @@ namespace Microsoft.Office.Interop.Access
                 OpenDoc doc = string.IsNullOrEmpty(name) ? app.ActiveDoc : FindOpen(ObjectType, name);
                 if (doc == null || !app.OpenDocs.Remove(doc))
                     return;
-                doc.Closed = true;
                 if (app.ActiveDoc == doc)
                     app.ActiveDoc = app.OpenDocs.LastOrDefault();
             }
         }
 
-        /// <summary>열린 폼/보고서를 활성으로. 열려 있지 않은 폼/보고서는 COMException(2489), 없으면 2544.</summary>
-        public void SelectObject(AcObjectType ObjectType, object ObjectName = null, object InDatabaseWindow = null)
+        /// <summary>열린 폼/보고서를 활성으로. 열려 있지 않으면 COMException(2489).</summary>
+        public void SelectObject(AcObjectType ObjectType, object ObjectName)
         {
-            string name = ObjectName as string ?? "";
             lock (app.Sync)
             {
-                OpenDoc doc = FindOpen(ObjectType, name);
-                if (doc != null)
-                    app.ActiveDoc = doc;
-                else if (ObjectType == AcObjectType.acForm || ObjectType == AcObjectType.acReport)
-                    throw app.Defs.Any(d => d.IsReport == (ObjectType == AcObjectType.acReport) && Lookup.Same(d.Name, name))
-                        ? Lookup.Error(2489, string.Format("'{0}' 개체가 열려 있지 않습니다.", name))
-                        : Lookup.Error(2544, string.Format("'{0}' 개체를 찾을 수 없습니다.", name));
+                OpenDoc doc = FindOpen(ObjectType, ObjectName as string);
+                if (doc == null)
+                    throw Lookup.Error(2489, string.Format("'{0}' 개체가 열려 있지 않습니다.", ObjectName));
+                app.ActiveDoc = doc;
             }
         }
 
         /// <summary>실행 쿼리를 현재 데이터베이스에서 실행한다(Database.Execute와 같음).</summary>
-        public void RunSQL(object SQLStatement, object UseTransaction = null)
+        public void RunSQL(object SQLStatement)
         {
-            Dao.Database db = app.CurrentDb();
-            if (db == null)
-                throw Lookup.Error(2046, "열린 데이터베이스가 없습니다.");
-            db.Execute(Convert.ToString(SQLStatement));
+            app.CurrentDb().Execute(Convert.ToString(SQLStatement));
         }
 
         /// <summary>없는 매크로는 COMException(2485). 실행 오류는 VBA 엔진이 COMException으로 던진다.</summary>
-        public void RunMacro(object MacroName, object RepeatCount = null, object RepeatExpression = null)
+        public void RunMacro(object MacroName)
         {
             string name = Convert.ToString(MacroName);
             string text = app.MacroText(name);
             if (text == null)
                 throw Lookup.Error(2485, string.Format("'{0}' 매크로를 찾을 수 없습니다.", name));
-            int count = RepeatCount is IConvertible ? Convert.ToInt32(RepeatCount) : 1;
-            for (int i = 0; i < count; i++)
-                app.Engine.RunMacro(text);
+            app.Engine.RunMacro(text);
         }
     }
 }

@@ -15,30 +15,21 @@ namespace StandIn
     /// <summary>파일의 폼/보고서 하나. 모듈은 열고 닫아도 같은 것을 쓴다.</summary>
     internal class DocDef
     {
-        Module module;
-
         internal DocDef(XElement e, bool isReport)
         {
             Element = e;
             IsReport = isReport;
             Name = DatabaseFile.NameOf(e);
+            Module = new Module((isReport ? "Report_" : "Form_") + Name, (string)e.Element("Module") ?? "");
         }
 
         internal string Name { get; private set; }
         internal XElement Element { get; private set; }
         internal bool IsReport { get; private set; }
-
-        internal Module Module
-        {
-            get
-            {
-                lock (this)
-                    return module ?? (module = new Module((IsReport ? "Report_" : "Form_") + Name, (string)Element.Element("Module") ?? ""));
-            }
-        }
+        internal Module Module { get; private set; }
     }
 
-    /// <summary>열린 폼/보고서의 실행 상태. Owner는 그 Form 또는 Report.</summary>
+    /// <summary>열린 폼/보고서의 실행 상태. Form과 Report는 이것을 그대로 보여 준다. Owner는 그 Form 또는 Report.</summary>
     internal class OpenDoc
     {
         List<object[]> rows = new List<object[]>();
@@ -61,7 +52,6 @@ namespace StandIn
         internal Controls Controls { get; private set; }
         /// <summary>AcCurrentView: 0 디자인, 1 폼, 2 데이터시트, 3 피벗 테이블, 4 피벗 차트, 5 미리 보기, 6 보고서, 7 레이아웃</summary>
         internal int View { get; private set; }
-        internal bool Closed;
         /// <summary>이 폼/보고서에서 포커스를 가진 컨트롤.</summary>
         internal Control Focused;
 
@@ -70,14 +60,13 @@ namespace StandIn
         {
             View = view;
             rows = new List<object[]>();
-            string source = Properties.Get("RecordSource") as string;
+            string source = (string)Def.Element.Attribute("RecordSource");
             Dao.Database db = App.CurrentDb();
             if (string.IsNullOrEmpty(source) || db == null)
                 return;
             try
             {
-                short[] types;
-                rows = db.Select(source, out columns, out types);
+                rows = db.Select(source, out columns);
             }
             catch (COMException)
             {
@@ -90,15 +79,16 @@ namespace StandIn
         /// <summary>현재(첫) 레코드의 필드 값. 레코드나 필드가 없으면 false.</summary>
         internal bool TryField(string field, out object value)
         {
-            value = null;
-            string name = field.Trim().Trim('[', ']');
-            int i = Array.FindIndex(columns, c => Lookup.Same(c, name));
-            if (i < 0 && name.Contains("."))
-                i = Array.FindIndex(columns, c => Lookup.Same(c, name.Substring(name.LastIndexOf('.') + 1).Trim('[', ']')));
-            if (i < 0 || rows.Count == 0)
-                return false;
-            value = rows[0][i];
-            return true;
+            int i = Array.FindIndex(columns, c => Lookup.Same(c, field));
+            value = i >= 0 && rows.Count > 0 ? rows[0][i] : null;
+            return i >= 0 && rows.Count > 0;
+        }
+
+        /// <summary>활성 폼/보고서가 된다. 이벤트는 없다.</summary>
+        internal void Activate()
+        {
+            lock (App.Sync)
+                App.ActiveDoc = this;
         }
     }
 }
@@ -109,47 +99,35 @@ namespace Microsoft.Office.Interop.Access
 
     public class Form
     {
-        internal Form(OpenDoc doc) { Doc = doc; }
+        readonly OpenDoc doc;
 
-        internal OpenDoc Doc { get; private set; }
-        public string Name { get { return Doc.Def.Name; } }
-        public Application Application { get { return Doc.App; } }
-        public Properties Properties { get { return Doc.Properties; } }
-        public Controls Controls { get { return Doc.Controls; } }
-        public Module Module { get { return Doc.Def.Module; } }
-        public int CurrentView { get { return Doc.View; } }
-        public int RecordCount { get { return Doc.RecordCount; } }
-        public int CurrentRecord { get { return Doc.RecordCount > 0 ? 1 : 0; } }
+        internal Form(OpenDoc doc) { this.doc = doc; }
 
-        /// <summary>활성 폼이 된다. 이벤트는 없다.</summary>
-        public void SetFocus()
-        {
-            lock (Doc.App.Sync)
-                Doc.App.ActiveDoc = Doc;
-        }
+        public string Name { get { return doc.Def.Name; } }
+        public Application Application { get { return doc.App; } }
+        public Properties Properties { get { return doc.Properties; } }
+        public Controls Controls { get { return doc.Controls; } }
+        public Module Module { get { return doc.Def.Module; } }
+        public int CurrentView { get { return doc.View; } }
+        public int RecordCount { get { return doc.RecordCount; } }
+        public int CurrentRecord { get { return doc.RecordCount > 0 ? 1 : 0; } }
+        public void SetFocus() { doc.Activate(); }
     }
 
     public class Report
     {
-        internal Report(OpenDoc doc) { Doc = doc; }
+        readonly OpenDoc doc;
 
-        internal OpenDoc Doc { get; private set; }
-        public string Name { get { return Doc.Def.Name; } }
-        public Application Application { get { return Doc.App; } }
-        public Properties Properties { get { return Doc.Properties; } }
-        public Controls Controls { get { return Doc.Controls; } }
-        public Module Module { get { return Doc.Def.Module; } }
-        public int CurrentView { get { return Doc.View; } }
-        public int RecordCount { get { return Doc.RecordCount; } }
-        public int CurrentRecord { get { return Doc.RecordCount > 0 ? 1 : 0; } }
+        internal Report(OpenDoc doc) { this.doc = doc; }
+
+        public string Name { get { return doc.Def.Name; } }
+        public Application Application { get { return doc.App; } }
+        public Properties Properties { get { return doc.Properties; } }
+        public Controls Controls { get { return doc.Controls; } }
+        public Module Module { get { return doc.Def.Module; } }
+        public int CurrentView { get { return doc.View; } }
         /// <summary>한 쪽에 20 레코드, 적어도 1쪽.</summary>
-        public int Pages { get { return Math.Max(1, (Doc.RecordCount + 19) / 20); } }
-
-        public void SetFocus()
-        {
-            lock (Doc.App.Sync)
-                Doc.App.ActiveDoc = Doc;
-        }
+        public int Pages { get { return Math.Max(1, (doc.RecordCount + 19) / 20); } }
     }
 
     /// <summary>열린 폼. 번호 또는 이름, 열려 있지 않으면 COMException(2450).</summary>
@@ -157,8 +135,7 @@ namespace Microsoft.Office.Interop.Access
     {
         readonly List<Form> items;
         internal Forms(List<Form> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
-        public Form this[object index] { get { return Lookup.Find(items, index, x => x.Name, 2450, "열린 폼"); } }
+        public Form this[object index] { get { return Lookup.Find(items, index, x => x.Name, 2450); } }
         public IEnumerator<Form> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
@@ -168,8 +145,7 @@ namespace Microsoft.Office.Interop.Access
     {
         readonly List<Report> items;
         internal Reports(List<Report> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
-        public Report this[object index] { get { return Lookup.Find(items, index, x => x.Name, 2451, "열린 보고서"); } }
+        public Report this[object index] { get { return Lookup.Find(items, index, x => x.Name, 2451); } }
         public IEnumerator<Report> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }

@@ -17,18 +17,9 @@ namespace Microsoft.Office.Interop.Access
             items = values.Select(kv => new Property(kv.Key, kv.Value)).ToList();
         }
 
-        public int Count { get { return items.Count; } }
-
         public Property this[object index]
         {
-            get { return Lookup.Find(items, index, p => p.Name, 2455, "속성"); }
-        }
-
-        /// <summary>없으면 null.</summary>
-        internal object Get(string name)
-        {
-            Property p = items.FirstOrDefault(x => Lookup.Same(x.Name, name));
-            return p == null ? null : p.Value;
+            get { return Lookup.Find(items, index, p => p.Name, 2455); }
         }
 
         public IEnumerator<Property> GetEnumerator() { return items.GetEnumerator(); }
@@ -44,6 +35,6 @@ namespace Microsoft.Office.Interop.Access
         }
 
         public string Name { get; private set; }
-        public dynamic Value { get; set; }
+        public dynamic Value { get; private set; }
     }
 }

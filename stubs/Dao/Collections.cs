@@ -1,5 +1,6 @@
 // Stand-in for the DAO collections (Microsoft.Office.Interop.Access.Dao.TableDefs, Fields, Indexes,
-// QueryDefs, Relations, Containers, Documents): Count, this[이름 또는 번호] (없으면 COMException 3265), foreach.
+// QueryDefs, Relations, Containers, Documents): foreach, and Count / this[이름 또는 번호]
+// (없으면 COMException 3265) where the code uses them.
 using System.Collections;
 using System.Collections.Generic;
 using StandIn;
@@ -11,7 +12,7 @@ namespace Microsoft.Office.Interop.Access.Dao
         readonly List<TableDef> items;
         internal TableDefs(List<TableDef> items) { this.items = items; }
         public int Count { get { return items.Count; } }
-        public TableDef this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "테이블"); } }
+        public TableDef this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265); } }
         public IEnumerator<TableDef> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
@@ -20,8 +21,7 @@ namespace Microsoft.Office.Interop.Access.Dao
     {
         readonly List<Field> items;
         internal Fields(List<Field> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
-        public Field this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "필드"); } }
+        public Field this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265); } }
         public IEnumerator<Field> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
@@ -30,8 +30,6 @@ namespace Microsoft.Office.Interop.Access.Dao
     {
         readonly List<Index> items;
         internal Indexes(List<Index> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
-        public Index this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "인덱스"); } }
         public IEnumerator<Index> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
@@ -41,7 +39,6 @@ namespace Microsoft.Office.Interop.Access.Dao
         readonly List<QueryDef> items;
         internal QueryDefs(List<QueryDef> items) { this.items = items; }
         public int Count { get { return items.Count; } }
-        public QueryDef this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "쿼리"); } }
         public IEnumerator<QueryDef> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
@@ -51,27 +48,21 @@ namespace Microsoft.Office.Interop.Access.Dao
         readonly List<Relation> items;
         internal Relations(List<Relation> items) { this.items = items; }
         public int Count { get { return items.Count; } }
-        public Relation this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "관계"); } }
         public IEnumerator<Relation> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
 
-    public class Containers : IEnumerable<Container>
+    public class Containers
     {
         readonly List<Container> items;
         internal Containers(List<Container> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
-        public Container this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "컨테이너"); } }
-        public IEnumerator<Container> GetEnumerator() { return items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+        public Container this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265); } }
     }
 
     public class Documents : IEnumerable<Document>
     {
         readonly List<Document> items;
         internal Documents(List<Document> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
-        public Document this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265, "문서"); } }
         public IEnumerator<Document> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }

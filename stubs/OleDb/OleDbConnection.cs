@@ -2,20 +2,19 @@
 // own throws NotImplementedException): Open() only checks that "Data Source" is a stand-in
 // database file and that "Jet OLEDB:Database Password" opens it.
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
 using StandIn;
 
 namespace System.Data.OleDb
 {
-    public class OleDbConnection : IDisposable
+    public class OleDbConnection
     {
+        readonly string connectionString;
+
         public OleDbConnection(string connectionString)
         {
-            ConnectionString = connectionString;
+            this.connectionString = connectionString;
         }
-
-        public string ConnectionString { get; set; }
 
         /// <summary>
         /// 파일이 없거나 대체 데이터베이스가 아니면 0x80004005, 암호가 있는 파일에 암호가 없거나 다르면
@@ -24,7 +23,7 @@ namespace System.Data.OleDb
         public void Open()
         {
             Dictionary<string, string> keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (string part in (ConnectionString ?? "").Split(';'))
+            foreach (string part in connectionString.Split(';'))
             {
                 int eq = part.IndexOf('=');
                 if (eq > 0)
@@ -33,7 +32,7 @@ namespace System.Data.OleDb
             string source, password;
             keys.TryGetValue("Data Source", out source);
             keys.TryGetValue("Jet OLEDB:Database Password", out password);
-            DatabaseFile file = string.IsNullOrEmpty(source) ? null : DatabaseFile.Load(source);
+            DatabaseFile file = source == null ? null : DatabaseFile.Load(source);
             if (file == null)
                 throw new OleDbException("인식할 수 없는 데이터베이스 형식입니다: '" + source + "'", unchecked((int)0x80004005));
             if (!file.Accepts(password ?? ""))
@@ -41,8 +40,6 @@ namespace System.Data.OleDb
         }
 
         public void Close() { }
-
-        public void Dispose() { Close(); }
     }
 
     public class OleDbException : ExternalException

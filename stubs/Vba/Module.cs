@@ -8,7 +8,7 @@ namespace Microsoft.Office.Interop.Access
     {
         internal Module(string name, string code)
         {
-            Source = new VbaSource(name, code, true);
+            Source = new VbaSource(name, code);
         }
 
         internal VbaSource Source { get; private set; }

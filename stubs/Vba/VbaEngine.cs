@@ -5,19 +5,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Threading;
 using Microsoft.Office.Interop.Access;
 using Microsoft.Vbe.Interop;
 
 namespace StandIn
 {
-    /// <summary>VBA 런타임 오류 (Err.Number / Err.Description / Err.Source)</summary>
+    /// <summary>VBA 런타임 오류 (Err.Number / Err.Description)</summary>
     internal sealed class VbaError : Exception
     {
-        internal VbaError(int number, string description = null, string source = "") : base(description ?? Describe(number))
+        internal VbaError(int number, string description = null) : base(description ?? Describe(number))
         {
             Number = number;
-            Source = source ?? "";
         }
 
         internal int Number { get; private set; }
@@ -27,9 +25,6 @@ namespace StandIn
         {
             switch (number)
             {
-                case 5: return "프로시저 호출 또는 인수가 잘못되었습니다.";
-                case 6: return "오버플로";
-                case 11: return "0으로 나누었습니다.";
                 case 13: return "형식이 일치하지 않습니다.";
                 case 28: return "스택 공간이 부족합니다.";
                 case 35: return "Sub 또는 Function이 정의되지 않았습니다.";
@@ -64,8 +59,7 @@ namespace StandIn
                 if (s.Kind != "call")
                     throw new VbaError(35);
                 VbaContext ctx = new VbaContext { Stmt = s.Text };
-                object v = Eval(ctx, new VbaFrame(new VbaProc()), s.T, e => e.Reference(false));
-                return v is DBNull ? null : v;
+                return Eval(ctx, new VbaFrame(new VbaProc()), s.T, e => e.Reference(false));
             }, ToCom);
         }
 
@@ -90,7 +84,7 @@ namespace StandIn
             Enter(() =>
             {
                 VbaProc proc = new VbaProc();
-                VbaParser.CompileBody(proc, (statements ?? "").Split('\r', '\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("'")));
+                VbaParser.CompileBody(proc, VbaParser.Lines(statements));
                 Exec(new VbaContext(), new VbaFrame(proc));
                 return null;
             }, ToCom);
@@ -105,7 +99,7 @@ namespace StandIn
             VbaError error = null;
             Enter(() =>
             {
-                VbaProc proc = module == null ? null : module.Source.Find(procedure);
+                VbaProc proc = module.Source.Find(procedure);
                 if (proc != null)
                     Invoke(new VbaContext(), proc, new List<object>());
                 return null;
@@ -135,7 +129,7 @@ namespace StandIn
                     throw;
                 return null;
             }
-            catch (Exception e) when (!(e is ThreadAbortException))
+            catch (Exception e)
             {
                 Exception x = onError(ToVbaError(e));
                 if (x != null)
@@ -159,19 +153,11 @@ namespace StandIn
         {
             if (ctx.Depth >= 100)
                 throw new VbaError(28);
-            if (args.Count > proc.Params.Count)
-                throw new VbaError(450);
+            if (args.Count != proc.Params.Count)
+                throw new VbaError(args.Count < proc.Params.Count ? 449 : 450);
             VbaFrame f = new VbaFrame(proc);
-            for (int i = 0; i < proc.Params.Count; i++)
-            {
-                VbaParam p = proc.Params[i];
-                if (i < args.Count && args[i] != VbaEval.Missing)
-                    f.Vars[p.Name] = args[i];
-                else if (!p.Optional)
-                    throw new VbaError(449);
-                else
-                    f.Vars[p.Name] = p.Default != null ? Eval(ctx, f, p.Default, e => e.Expression()) : DefaultOf(p.Type);
-            }
+            for (int i = 0; i < args.Count; i++)
+                f.Vars[proc.Params[i]] = args[i];
             if (proc.IsFunction)
                 f.Vars[proc.Name] = DefaultOf(proc.Type);
             ctx.Depth++;
@@ -200,7 +186,7 @@ namespace StandIn
                     ctx.Stmt = s.Text;
                     Exec(ctx, f, s);
                 }
-                catch (Exception ex) when (!(ex is ProcessKilledException) && !(ex is ThreadAbortException))
+                catch (Exception ex) when (!(ex is ProcessKilledException))
                 {
                     VbaError e = ToVbaError(ex);
                     if (!f.ResumeNext && (f.Handler < 0 || f.InHandler))
@@ -222,10 +208,6 @@ namespace StandIn
                 return (VbaError)ex;
             if (com != null)
                 return new VbaError((com.ErrorCode & 0xFFFF0000) == 0x800A0000 ? com.ErrorCode & 0xFFFF : com.ErrorCode, ex.Message);
-            if (ex is InvalidCastException || ex is FormatException)
-                return new VbaError(13);
-            if (ex is OverflowException)
-                return new VbaError(6);
             return new VbaError(440, ex.Message);    // 자동화 오류
         }
 
@@ -234,18 +216,17 @@ namespace StandIn
             switch (s.Kind)
             {
                 case "label":
-                case "endif":
                     break;
                 case "dim":
-                    Declare(f, s.T, s.Text);
+                    // Dim x [As T]: 아직 없는 변수를 그 형식의 기본값으로
+                    if (!f.Vars.ContainsKey(s.T[0].Text))
+                        f.Vars[s.T[0].Text] = DefaultOf(s.T.Count == 3 ? s.T[2].Text : null);
                     break;
                 case "call":
                 case "invoke":
                     Eval(ctx, f, s.T, e => e.Reference(s.Kind == "invoke"));
                     break;
                 case "assign":
-                    if (s.T[0].Kind != TokKind.Id || VbaEval.Constants.ContainsKey(s.T[0].Text))
-                        throw Unsupported(s.Text);
                     f.Vars[s.T[0].Text] = Eval(ctx, f, s.T.Skip(2).ToList(), e => e.Expression());
                     break;
                 case "onerror":
@@ -254,34 +235,9 @@ namespace StandIn
                     f.ResumeNext = s.Label == null;
                     f.Handler = s.Label == null || s.Label == "0" ? -1 : LabelIndex(f, s.Label);
                     break;
-                case "goto":
-                    f.Pc = LabelIndex(f, s.Label);
-                    break;
                 case "exit":
                     ctx.ClearErr();
                     f.Exit = true;
-                    break;
-                case "if":
-                    // 참인 절의 다음 문으로, 모두 거짓이면 End If 다음으로
-                    for (int at = f.Pc - 1; ; at = f.Proc.Body[at].Next)
-                    {
-                        VbaStmt c = f.Proc.Body[at];
-                        if (c.Kind == "endif" || c.Kind == "else" || VbaEval.ToBool(Eval(ctx, f, c.T, e => e.Expression())))
-                        {
-                            f.Pc = at + 1;
-                            break;
-                        }
-                    }
-                    break;
-                case "elseif":
-                case "else":
-                    f.Pc = s.End + 1;       // 앞 절을 실행하고 내려온 경우
-                    break;
-                case "if1":
-                    if (VbaEval.ToBool(Eval(ctx, f, s.T, e => e.Expression())))
-                        Exec(ctx, f, s.Then);
-                    else if (s.Else != null)
-                        Exec(ctx, f, s.Else);
                     break;
                 default:
                     throw Unsupported(s.Text);
@@ -303,31 +259,13 @@ namespace StandIn
             return i;
         }
 
-        /// <summary>Dim a [As T], b [As T] ...: 아직 없는 변수를 그 형식의 기본값으로</summary>
-        static void Declare(VbaFrame f, List<VbaToken> t, string text)
-        {
-            for (int i = 0; i < t.Count; i++)
-            {
-                string name = t[i].Text, type = null;
-                if (t[i].Kind != TokKind.Id)
-                    throw Unsupported(text);
-                if (i + 2 < t.Count && t[i + 1].Is("As"))
-                    type = t[i += 2].Text;
-                if (++i < t.Count && !t[i].Is(","))
-                    throw Unsupported(text);
-                if (!f.Vars.ContainsKey(name))
-                    f.Vars[name] = DefaultOf(type);
-            }
-        }
-
+        /// <summary>String은 "", Integer/Long은 0, 그 밖에는 Empty</summary>
         static object DefaultOf(string type)
         {
             switch ((type ?? "").ToLowerInvariant())
             {
                 case "string": return "";
-                case "integer": case "long": case "byte": return 0;
-                case "single": case "double": case "currency": return 0.0;
-                case "boolean": return false;
+                case "integer": case "long": return 0;
                 default: return null;
             }
         }
@@ -339,43 +277,34 @@ namespace StandIn
         #endregion
 
         #region 프로시저 찾기, 내장 기능
-        /// <summary>이름만: 현재 모듈(Private 포함), 표준 모듈, 열린 폼/보고서 모듈 순서</summary>
+        /// <summary>이름만: 현재 모듈(Private 포함), 다음은 표준 모듈, 열린 폼/보고서 모듈의 Public</summary>
         internal VbaProc FindProc(VbaSource current, string name)
         {
             VbaProc p = current == null ? null : current.Find(name);
-            return p ?? Modules().Select(m => m.Value.Find(name)).FirstOrDefault(x => x != null && !x.IsPrivate);
+            return p ?? Modules().Select(m => m.Find(name)).FirstOrDefault(x => x != null && !x.IsPrivate);
         }
 
-        /// <summary>"Module.Proc"의 Module: 그 이름의 표준 모듈이나 열린 폼/보고서의 모듈</summary>
+        /// <summary>"Module.Proc"의 Module: 열린 폼/보고서의 모듈 (Form_X / Report_X)</summary>
         internal VbaSource FindModule(string name)
         {
-            return Modules().Select(m => m.Value).FirstOrDefault(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase));
+            return Modules().FirstOrDefault(m => VbaEval.Eq(m.Name, name));
         }
 
-        /// <summary>Forms.Item("X") / Reports.Item("X")의 모듈</summary>
-        internal VbaSource FindObjectModule(bool report, string name)
-        {
-            return Modules().Where(m => m.Key == (report ? "R:" : "F:") + name).Select(m => m.Value).FirstOrDefault();
-        }
-
-        /// <summary>표준 모듈("")과 열린 폼("F:이름")/보고서("R:이름")의 모듈</summary>
-        IEnumerable<KeyValuePair<string, VbaSource>> Modules()
+        /// <summary>표준 모듈(VBComponents.Add, 이름 없음)과 열린 폼/보고서의 모듈</summary>
+        IEnumerable<VbaSource> Modules()
         {
             foreach (VBComponent c in Vbe.ActiveVBProject.VBComponents)
-                if (c.Type == vbext_ComponentType.vbext_ct_StdModule)
-                    yield return new KeyValuePair<string, VbaSource>("", c.CodeModule.Source);
+                yield return c.CodeModule.Source;
             foreach (Form f in app.Forms)
-                if (f.Module != null)
-                    yield return new KeyValuePair<string, VbaSource>("F:" + f.Name, f.Module.Source);
+                yield return f.Module.Source;
             foreach (Report r in app.Reports)
-                if (r.Module != null)
-                    yield return new KeyValuePair<string, VbaSource>("R:" + r.Name, r.Module.Source);
+                yield return r.Module.Source;
         }
 
         /// <summary>MsgBox prompt[, buttons[, title]]: Access 주 창이 소유한 대화 상자, 확인 단추 하나</summary>
         internal object MsgBox(List<object> a)
         {
-            if (VbaEval.Obj(a, 0) == null)
+            if (a.Count == 0)
                 throw new VbaError(449);
             Desktop.ShowDialog(Vbe.Process, Vbe.AccessWindow, Title(VbaEval.Arg(a, 2)), VbaEval.ToStr(a[0]), null, "확인");
             return 1;   // vbOK
@@ -384,7 +313,7 @@ namespace StandIn
         /// <summary>InputBox(prompt[, title[, default]]): 확인이면 입력한 글, 취소나 닫기면 ""</summary>
         internal object InputBox(List<object> a)
         {
-            if (VbaEval.Obj(a, 0) == null)
+            if (a.Count == 0)
                 throw new VbaError(449);
             return Desktop.ShowDialog(Vbe.Process, Vbe.AccessWindow, Title(VbaEval.Arg(a, 1)),
                 VbaEval.ToStr(a[0]), VbaEval.Arg(a, 2) ?? "", "확인", "취소") ?? "";
@@ -398,14 +327,14 @@ namespace StandIn
         /// <summary>DoCmd.OpenForm "F"[, view] / DoCmd.OpenReport "R"[, view] / DoCmd.Close [type, "name"]</summary>
         internal object DoCmd(string method, List<object> a, string statement)
         {
-            Func<int, int, int> num = (i, def) => VbaEval.Obj(a, i) == null ? def : (int)VbaEval.ToNum(a[i]);
-            if (method.Equals("Close", StringComparison.OrdinalIgnoreCase) && a.Count <= 2)
+            Func<int, int, int> num = (i, def) => i < a.Count ? (int)VbaEval.ToNum(a[i]) : def;
+            if (VbaEval.Eq(method, "Close") && a.Count <= 2)
                 app.DoCmd.Close((AcObjectType)num(0, -1), VbaEval.Arg(a, 1));
-            else if (a.Count > 2 || VbaEval.Obj(a, 0) == null)
+            else if (a.Count == 0 || a.Count > 2)
                 throw Unsupported(statement);
-            else if (method.Equals("OpenForm", StringComparison.OrdinalIgnoreCase))
+            else if (VbaEval.Eq(method, "OpenForm"))
                 app.DoCmd.OpenForm(VbaEval.Arg(a, 0), (AcFormView)num(1, 0));
-            else if (method.Equals("OpenReport", StringComparison.OrdinalIgnoreCase))
+            else if (VbaEval.Eq(method, "OpenReport"))
                 app.DoCmd.OpenReport(VbaEval.Arg(a, 0), (AcView)num(1, 0));
             else
                 throw Unsupported(statement);

@@ -1,10 +1,9 @@
-// Stand-in for VBA expression evaluation and name binding in Access (operators, Err, DoCmd,
+// Stand-in for VBA expression evaluation and name binding in Access (&, Err, DoCmd,
 // MsgBox/InputBox, constants, calls of procedures in the current, standard and form/report modules).
 // An expression is evaluated while it is parsed, left to right, as VBA evaluates it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 
 namespace StandIn
 {
@@ -12,10 +11,10 @@ namespace StandIn
     internal sealed class VbaContext
     {
         internal int ErrNumber, Depth;
-        internal string ErrDescription = "", ErrSource = "", Stmt = "";
+        internal string ErrDescription = "", Stmt = "";
 
-        internal void SetErr(VbaError e) { ErrNumber = e.Number; ErrDescription = e.Description; ErrSource = e.Source; }
-        internal void ClearErr() { ErrNumber = 0; ErrDescription = ErrSource = ""; }
+        internal void SetErr(VbaError e) { ErrNumber = e.Number; ErrDescription = e.Description; }
+        internal void ClearErr() { ErrNumber = 0; ErrDescription = ""; }
     }
 
     /// <summary>프로시저 호출 하나: 지역 변수(함수 이름 = 반환 값), 다음 문, 오류 처리 상태</summary>
@@ -31,23 +30,11 @@ namespace StandIn
 
     internal sealed class VbaEval
     {
-        internal static readonly object Missing = new object();
-
-        internal static readonly Dictionary<string, object> Constants = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        /// <summary>DoCmd 문에 쓰는 상수</summary>
+        static readonly Dictionary<string, object> Constants = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
         {
-            { "True", true }, { "False", false }, { "Empty", null }, { "Nothing", null }, { "Null", DBNull.Value },
-            { "vbCrLf", "\r\n" }, { "vbNewLine", "\r\n" }, { "vbCr", "\r" }, { "vbLf", "\n" }, { "vbTab", "\t" }, { "vbNullString", "" },
-            { "vbOKOnly", 0 }, { "vbOK", 1 }, { "vbCritical", 16 }, { "vbQuestion", 32 }, { "vbExclamation", 48 }, { "vbInformation", 64 },
-            { "acDefault", -1 }, { "acTable", 0 }, { "acQuery", 1 }, { "acForm", 2 }, { "acReport", 3 }, { "acMacro", 4 },
-            { "acNormal", 0 }, { "acDesign", 1 }, { "acPreview", 2 }, { "acFormDS", 3 },
-            { "acViewNormal", 0 }, { "acViewDesign", 1 }, { "acViewPreview", 2 }, { "acViewReport", 5 },
-            { "acSavePrompt", 0 }, { "acSaveYes", 1 }, { "acSaveNo", 2 },
-        };
-
-        /// <summary>이항 연산자, 우선 순위가 낮은 것부터</summary>
-        static readonly string[][] Levels =
-        {
-            new[] { "Or" }, new[] { "And" }, new[] { "=", "<>", "<=", ">=", "<", ">" }, new[] { "&" }, new[] { "+", "-" }, new[] { "*", "/" }
+            { "acForm", 2 }, { "acReport", 3 }, { "acNormal", 0 }, { "acDesign", 1 },
+            { "acViewNormal", 0 }, { "acViewPreview", 2 }, { "acViewReport", 5 },
         };
 
         sealed class Seg
@@ -70,9 +57,9 @@ namespace StandIn
             t = tokens;
         }
 
-        VbaToken Peek(int ahead = 0)
+        VbaToken Peek()
         {
-            return pos + ahead < t.Count ? t[pos + ahead] : null;
+            return pos < t.Count ? t[pos] : null;
         }
 
         bool Accept(string s)
@@ -92,71 +79,24 @@ namespace StandIn
         }
 
         #region 식
+        /// <summary>값 [&amp; 값]...</summary>
         internal object Expression()
         {
-            return Binary(0);
+            object v = Value();
+            while (Accept("&"))
+                v = ToStr(v) + ToStr(Value());
+            return v;
         }
 
-        object Binary(int level)
+        object Value()
         {
-            if (level == Levels.Length)
-                return Unary();
-            if (level == 2 && Accept("Not"))
-                return !ToBool(Binary(2));
-            object l = Binary(level + 1);
-            string op;
-            while ((op = Levels[level].FirstOrDefault(Accept)) != null)
-                l = Apply(op, l, Binary(level + 1));
-            return l;
-        }
-
-        static object Apply(string op, object l, object r)
-        {
-            switch (op)
-            {
-                case "Or": return ToBool(l) | ToBool(r);
-                case "And": return ToBool(l) & ToBool(r);
-                case "&": return ToStr(l) + ToStr(r);
-                case "+": return l is string && r is string ? (string)l + (string)r : Number(ToNum(l) + ToNum(r), l, r);
-                case "-": return Number(ToNum(l) - ToNum(r), l, r);
-                case "*": return Number(ToNum(l) * ToNum(r), l, r);
-                case "/":
-                    if (ToNum(r) == 0)
-                        throw new VbaError(11);
-                    return ToNum(l) / ToNum(r);
-            }
-            int c = (l is string || l == null) && (r is string || r == null)
-                ? string.CompareOrdinal(ToStr(l), ToStr(r)) : ToNum(l).CompareTo(ToNum(r));
-            switch (op)
-            {
-                case "=": return c == 0;
-                case "<>": return c != 0;
-                case "<": return c < 0;
-                case ">": return c > 0;
-                case "<=": return c <= 0;
-                default: return c >= 0;
-            }
-        }
-
-        object Unary()
-        {
-            if (Accept("-"))
-            {
-                object v = Unary();
-                return Number(-ToNum(v), v, v);
-            }
             VbaToken x = Peek();
             if (x != null && (x.Kind == TokKind.Str || x.Kind == TokKind.Num))
             {
                 pos++;
                 return x.Value;
             }
-            if (!Accept("("))
-                return Reference(false, true);
-            object e = Expression();
-            if (!Accept(")"))
-                throw VbaEngine.Unsupported(ctx.Stmt);
-            return e;
+            return Reference(false, true);
         }
         #endregion
 
@@ -172,7 +112,7 @@ namespace StandIn
                     throw VbaEngine.Unsupported(ctx.Stmt);
                 pos++;
                 segs.Add(new Seg { Name = x.Text, Args = Accept("(") ? Arguments(true) : null });
-            } while (Accept(".") || Accept("!"));
+            } while (Accept("."));
             return Resolve(segs, bareArgs && pos < t.Count ? Arguments(false) : null, value);
         }
 
@@ -181,21 +121,12 @@ namespace StandIn
             List<object> list = new List<object>();
             if (parenthesized && Accept(")"))
                 return list;
-            while (true)
-            {
-                VbaToken x = Peek();
-                if (x == null || x.Is(",") || (parenthesized && x.Is(")")))
-                    list.Add(Missing);
-                else if (Peek(1) != null && Peek(1).Is(":="))
-                    throw VbaEngine.Unsupported(ctx.Stmt);       // 이름 있는 인자
-                else
-                    list.Add(Expression());
-                if (Accept(","))
-                    continue;
-                if (parenthesized && !Accept(")"))
-                    throw VbaEngine.Unsupported(ctx.Stmt);
-                return list;
-            }
+            do
+                list.Add(Expression());
+            while (Accept(","));
+            if (parenthesized && !Accept(")"))
+                throw VbaEngine.Unsupported(ctx.Stmt);
+            return list;
         }
 
         object Resolve(List<Seg> segs, List<object> extra, bool value)
@@ -226,40 +157,30 @@ namespace StandIn
                 List<object> args = segs[1].Args ?? extra ?? none;
                 if (Eq(a, "Err") && Eq(b, "Number")) return ctx.ErrNumber;
                 if (Eq(a, "Err") && Eq(b, "Description")) return ctx.ErrDescription;
-                if (Eq(a, "Err") && Eq(b, "Source")) return ctx.ErrSource;
-                if (Eq(a, "Err") && Eq(b, "Clear"))
-                {
-                    ctx.ClearErr();
-                    return null;
-                }
                 if (Eq(a, "Err") && Eq(b, "Raise"))
                 {
-                    if (args.Count < 1 || args[0] == Missing)
+                    // Err.Raise number[, source[, description]]: source는 쓰지 않는다
+                    if (args.Count < 1)
                         throw new VbaError(449);
-                    throw new VbaError((int)ToNum(args[0]), Arg(args, 2), Arg(args, 1));
+                    throw new VbaError((int)ToNum(args[0]), Arg(args, 2));
                 }
                 if (Eq(a, "DoCmd"))
                     return engine.DoCmd(b, args, ctx.Stmt);
-                if (Eq(a, "Me") && Eq(b, "Name") && f.Proc.Module != null && f.Proc.Module.IsDocument)
-                    return f.Proc.Module.Name.Substring(f.Proc.Module.Name.IndexOf('_') + 1);
                 VbaSource m = engine.FindModule(a);
                 if (m != null)
                     return CallIn(m, segs[1], extra);
             }
 
-            if (Eq(a, "Forms") || Eq(a, "Reports"))
+            // Forms.Item("X").Proc / Reports.Item("X").Proc: 열린 폼/보고서 X의 모듈(Form_X / Report_X)
+            bool report = Eq(a, "Reports");
+            if ((report || Eq(a, "Forms")) && segs.Count == 3 && segs[0].Args == null && Eq(segs[1].Name, "Item")
+                && segs[1].Args != null && segs[1].Args.Count == 1)
             {
-                // Forms.Item("X").Proc 또는 Forms("X").Proc
-                int k = segs[0].Args != null ? 1 : segs.Count > 2 && Eq(segs[1].Name, "Item") ? 2 : 0;
-                List<object> item = k == 0 ? null : segs[k - 1].Args;
-                if (item != null && item.Count == 1 && item[0] != Missing && segs.Count == k + 1)
-                {
-                    string name = ToStr(item[0]);
-                    VbaSource m = engine.FindObjectModule(Eq(a, "Reports"), name);
-                    if (m == null)
-                        throw new VbaError(2450, string.Format("'{0}' {1}을(를) 찾을 수 없습니다.", name, Eq(a, "Reports") ? "보고서" : "폼"));
-                    return CallIn(m, segs[k], extra);
-                }
+                string name = ToStr(segs[1].Args[0]);
+                VbaSource m = engine.FindModule((report ? "Report_" : "Form_") + name);
+                if (m == null)
+                    throw new VbaError(2450, string.Format("'{0}' {1}을(를) 찾을 수 없습니다.", name, report ? "보고서" : "폼"));
+                return CallIn(m, segs[2], extra);
             }
             throw VbaEngine.Unsupported(ctx.Stmt);
         }
@@ -280,59 +201,30 @@ namespace StandIn
             return v;
         }
 
-        static bool Eq(string a, string b)
+        internal static bool Eq(string a, string b)
         {
             return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>i번째 인자 (없거나 비었으면 null)</summary>
-        internal static object Obj(List<object> a, int i)
-        {
-            return i < a.Count && a[i] != Missing ? a[i] : null;
-        }
-
+        /// <summary>i번째 인자의 글 (없으면 null)</summary>
         internal static string Arg(List<object> a, int i)
         {
-            object o = Obj(a, i);
-            return o == null ? null : ToStr(o);
+            return i < a.Count ? ToStr(a[i]) : null;
         }
         #endregion
 
         #region 값
         internal static string ToStr(object o)
         {
-            if (o is bool)
-                return (bool)o ? "True" : "False";
-            return o is DBNull ? "" : Convert.ToString(o, CultureInfo.InvariantCulture) ?? "";
+            return Convert.ToString(o, CultureInfo.InvariantCulture);
         }
 
         internal static double ToNum(object o)
         {
             double d;
-            if (o is DBNull)
-                throw new VbaError(94, "Null을 잘못 사용했습니다.");
-            if (o is bool)
-                return (bool)o ? -1 : 0;
             if (o is string && !double.TryParse((string)o, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
                 throw new VbaError(13);
-            return o == null ? 0 : Convert.ToDouble(o, CultureInfo.InvariantCulture);
-        }
-
-        internal static bool ToBool(object o)
-        {
-            bool b;
-            if (o is bool || (o is string && bool.TryParse((string)o, out b)))
-                return Convert.ToBoolean(o, CultureInfo.InvariantCulture);
-            return o != null && !(o is DBNull) && ToNum(o) != 0;
-        }
-
-        /// <summary>정수끼리의 결과는 정수, 그 밖에는 Double</summary>
-        static object Number(double d, object l, object r)
-        {
-            Func<object, bool> integral = o => o == null || o is int || o is short || o is byte || o is long || o is bool;
-            if (integral(l) && integral(r) && d >= int.MinValue && d <= int.MaxValue)
-                return (int)d;
-            return d;
+            return Convert.ToDouble(o, CultureInfo.InvariantCulture);
         }
         #endregion
     }

@@ -4,18 +4,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using StandIn;
 
 namespace Microsoft.Vbe.Interop
 {
     public enum vbext_ComponentType
     {
-        vbext_ct_StdModule = 1,
-        vbext_ct_ClassModule = 2,
-        vbext_ct_MSForm = 3,
-        vbext_ct_ActiveXDesigner = 11,
-        vbext_ct_Document = 100
+        vbext_ct_StdModule = 1
     }
 
     /// <summary>VBA 편집기. Access마다 하나, 숨은 창(wndclass_desked_gsk)으로 시작한다.</summary>
@@ -34,11 +29,10 @@ namespace Microsoft.Vbe.Interop
         internal int Process { get; private set; }
         internal IntPtr AccessWindow { get; private set; }
 
-        /// <summary>연 데이터베이스의 파일 이름을 창 제목에 넣는다 (null이면 제목만).</summary>
+        /// <summary>연 데이터베이스의 파일 이름을 창 제목에 넣는다.</summary>
         internal void SetFileName(string fileName)
         {
-            string name = string.IsNullOrEmpty(fileName) ? null : fileName.Substring(fileName.LastIndexOfAny(new[] { '/', '\\' }) + 1);
-            MainWindow.SetCaption(name == null ? BaseCaption : BaseCaption + " - " + name);
+            MainWindow.SetCaption(BaseCaption + " - " + fileName);
         }
 
         public Window MainWindow { get; private set; }
@@ -78,33 +72,18 @@ namespace Microsoft.Vbe.Interop
         public VBComponents VBComponents { get; private set; }
     }
 
-    /// <summary>VBComponents.Add로 만든 모듈들 (폼/보고서 모듈은 Form.Module 쪽에 있다)</summary>
+    /// <summary>VBComponents.Add로 만든 표준 모듈들 (폼/보고서 모듈은 Form.Module 쪽에 있다)</summary>
     public class VBComponents : IEnumerable<VBComponent>
     {
         readonly List<VBComponent> items = new List<VBComponent>();
 
         internal VBComponents() { }
 
-        public int Count { get { lock (items) return items.Count; } }
-
         public VBComponent Add(vbext_ComponentType ComponentType)
         {
-            string prefix;
-            switch (ComponentType)
-            {
-                case vbext_ComponentType.vbext_ct_StdModule: prefix = "Module"; break;
-                case vbext_ComponentType.vbext_ct_ClassModule: prefix = "Class"; break;
-                default: throw new COMException("이 구성 요소 형식은 추가할 수 없습니다.", unchecked((int)0x800A01B6));
-            }
-            lock (items)
-            {
-                int n = 1;
-                while (items.Any(c => string.Equals(c.Name, prefix + n, StringComparison.OrdinalIgnoreCase)))
-                    n++;
-                VBComponent comp = new VBComponent(prefix + n, ComponentType);
-                items.Add(comp);
-                return comp;
-            }
+            VBComponent comp = new VBComponent();
+            lock (items) items.Add(comp);
+            return comp;
         }
 
         public void Remove(VBComponent VBComponent)
@@ -122,14 +101,11 @@ namespace Microsoft.Vbe.Interop
 
     public class VBComponent
     {
-        internal VBComponent(string name, vbext_ComponentType type)
+        internal VBComponent()
         {
-            Type = type;
-            CodeModule = new CodeModule(new VbaSource(name, ""));
+            CodeModule = new CodeModule(new VbaSource("", ""));
         }
 
-        internal vbext_ComponentType Type { get; private set; }
-        public string Name { get { return CodeModule.Source.Name; } }
         public CodeModule CodeModule { get; private set; }
     }
 
