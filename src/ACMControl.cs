@@ -38,8 +38,6 @@ namespace AccessCM2007
         public string Name { get; private set; }
         /// <summary>컨트롤이 있는 구역 (본문, 폼 머리글 ...)</summary>
         public ACMSection Section { get; private set; }
-        /// <summary>컨트롤이 있는 폼 또는 보고서</summary>
-        public ACMDocument Parent { get { return owner; } }
 
         internal ACMControl(Microsoft.Office.Interop.Access.Control control, ACMDocument owner)
         {
@@ -281,13 +279,11 @@ namespace AccessCM2007
         static readonly string[] FormSections = { "본문", "폼 머리글", "폼 바닥글", "페이지 머리글", "페이지 바닥글" };
         static readonly string[] ReportSections = { "본문", "보고서 머리글", "보고서 바닥글", "페이지 머리글", "페이지 바닥글" };
 
-        /// <summary>액세스의 Section 값 (0 본문, 1 머리글, 2 바닥글, 3 페이지 머리글, 4 페이지 바닥글, 5 이후 그룹 머리글/바닥글)</summary>
-        public int Index { get; private set; }
         public string SectionType { get; private set; }
 
+        /// <param name="index">액세스의 Section 값 (0 본문, 1 머리글, 2 바닥글, 3 페이지 머리글, 4 페이지 바닥글, 5 이후 그룹 머리글/바닥글)</param>
         public ACMSection(int index, bool isReport)
         {
-            Index = index;
             string[] names = isReport ? ReportSections : FormSections;
             if (index >= 0 && index < names.Length)
                 SectionType = names[index];

@@ -95,7 +95,6 @@ namespace AccessCM2007
         public string Name { get; private set; }
         public Application Application { get; private set; }
         public bool IsReport { get; private set; }
-        public IEnumerable<ACMControl> Controls { get { return ControlList; } }
 
         protected ACMDocument(object document, Application app, string name, Microsoft.Office.Interop.Access.Controls controls, bool isReport, ProgressItem item)
         {

@@ -17,8 +17,6 @@ namespace AccessCM2007
 
         protected override object Live { get { return owner.GetOpenObject(); } }
 
-        public string Name { get { return owner.Name; } }
-
         /// <summary>현재 보기 ("폼 보기", "디자인 보기", "데이터시트 보기" ...)</summary>
         public string CurrentView
         {

@@ -48,7 +48,7 @@ namespace AccessCM2007
         {
             AcFormView formView;
             if (view == null || !Views.TryGetValue(view, out formView))
-                throw new InvalidCheckDataException(string.Format("'{0}'은(는) 폼을 열 수 있는 보기가 아닙니다.", view));
+                throw new InvalidCheckDataException(string.Format("'{0}' 보기로는 폼을 열 수 없습니다.", view));
 
             Application.DoCmd.OpenForm(Name, formView, Type.Missing, Type.Missing,
                 AcFormOpenDataMode.acFormPropertySettings, AcWindowMode.acWindowNormal, Type.Missing);

@@ -17,7 +17,6 @@ namespace AccessCM2007
 
         /// <summary>필드 이름들 (필드 순서대로)</summary>
         public IEnumerable<string> FieldNames { get { return FieldList.Select(f => f.Name); } }
-        public IEnumerable<ACMFieldDef> Fields { get { return FieldList; } }
 
         /// <summary>기본 키 인덱스의 필드 이름들. 기본 키가 없으면 null.</summary>
         public string[] PrimaryKeys { get; private set; }

@@ -206,8 +206,8 @@ namespace AccessCMTests
                 try
                 {
                     Assert.Equal(access.hWndAccessApp(), hWnd);
-                    Assert.True(new WeldeniaCustom.Window(new IntPtr(hWnd), null).IsVisible);
-                    Assert.NotNull(access.CurrentDb().TableDefs["고객"]);
+                    Assert.True(access.Visible);
+                    Assert.Contains(access.CurrentDb().TableDefs.Cast<Microsoft.Office.Interop.Access.Dao.TableDef>(), td => td.Name == "고객");
                 }
                 finally
                 {
@@ -215,19 +215,14 @@ namespace AccessCMTests
                 }
 
                 string file = set.Submit();
-                WeldeniaCustom.Window[] before = Visible("OMain");
+                WeldeniaCustom.Window[] before = WeldeniaCustom.Window.FindWindow("OMain", null);
                 cm.OpenFile(file);
-                WeldeniaCustom.Window opened = Visible("OMain").Single(w => !before.Any(b => b.Handle == w.Handle));
+                WeldeniaCustom.Window opened = WeldeniaCustom.Window.FindWindow("OMain", null).Single(w => !before.Any(b => b.Handle == w.Handle));
                 WeldeniaCustom.Window[] vbe = WeldeniaCustom.Window.FindWindow(null, new[] { "Microsoft Visual Basic for Applications - " + Path.GetFileName(file) });
                 Assert.Single(vbe);
                 opened.Kill();
                 Assert.False(vbe[0].Exists);
             }
-        }
-
-        static WeldeniaCustom.Window[] Visible(string className)
-        {
-            return (WeldeniaCustom.Window.FindWindow(className, null) ?? new WeldeniaCustom.Window[0]).Where(w => w.IsVisible).ToArray();
         }
 
         [Fact]

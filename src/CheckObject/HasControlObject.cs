@@ -8,10 +8,10 @@ namespace AccessCM2007.CheckObject
     internal class HasControlObject : ICheckObject
     {
         #region 예외 메시지 정의
-        private const string EXCEPTION_MSG_INVALID_KIND = "'{0}'은(는) 잘못된 개체 종류입니다. FORMS 또는 REPORTS여야 합니다.";
-        private const string EXCEPTION_MSG_NO_SOURCE_DOCUMENT = "정답 파일에 {0} {1}이(가) 없습니다. 이름을 제대로 입력했는지 확인해보기 바랍니다.";
+        private const string EXCEPTION_MSG_INVALID_KIND = "개체 종류가 잘못됐습니다. FORMS 또는 REPORTS여야 합니다.\r\n잘못된 종류:{0}";
+        private const string EXCEPTION_MSG_NO_SOURCE_DOCUMENT = "정답 파일에 {0} {1} 없습니다. 이름을 제대로 입력했는지 확인해보기 바랍니다.";
         private const string EXCEPTION_MSG_NO_SOURCE_CONTROL = "정답 파일의 {0} {1}에 {2} 컨트롤이 없습니다. 컨트롤 이름이나 캡션을 제대로 입력했는지 확인해보기 바랍니다.";
-        private const string EXCEPTION_MSG_NO_DOCUMENT = "'{0}' {1}이(가) 없습니다.";
+        private const string EXCEPTION_MSG_NO_DOCUMENT = "'{0}' {1} 없습니다.";
         private const string EXCEPTION_MSG_NO_CONTROL = "'{0}' {1}에 '{2}' 컨트롤이 없습니다.";
         private const string EXCEPTION_MSG_NO_CONTROL_CAPTION = "'{0}' {1}에 캡션이 '{2}'인 컨트롤이 없습니다.";
         #endregion
@@ -42,18 +42,20 @@ namespace AccessCM2007.CheckObject
             try
             {
                 ACMDocument srcDocument, destDocument;
-                string label;
+                string label, subject;
                 switch (kind)
                 {
                     case "FORMS":
                         srcDocument = src.GetForm(documentName);
                         destDocument = dest.GetForm(documentName);
                         label = "폼";
+                        subject = "폼이";
                         break;
                     case "REPORTS":
                         srcDocument = src.GetReport(documentName);
                         destDocument = dest.GetReport(documentName);
                         label = "보고서";
+                        subject = "보고서가";
                         break;
                     default:
                         throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_INVALID_KIND, kind));
@@ -61,7 +63,7 @@ namespace AccessCM2007.CheckObject
 
                 /* 정답 파일 */
                 if (srcDocument == null)
-                    throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_DOCUMENT, documentName, label));
+                    throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_DOCUMENT, documentName, subject));
 
                 bool byCaption = false;
                 ACMControl srcControl = srcDocument.GetControl(key);
@@ -77,7 +79,7 @@ namespace AccessCM2007.CheckObject
 
                 /* 사용자 파일 */
                 if (destDocument == null)
-                    throw new CheckException(string.Format(EXCEPTION_MSG_NO_DOCUMENT, documentName, label));
+                    throw new CheckException(string.Format(EXCEPTION_MSG_NO_DOCUMENT, documentName, subject));
 
                 ACMControl destControl = byCaption ? destDocument.GetControlByCaption(key) : destDocument.GetControl(key);
                 if (destControl == null)

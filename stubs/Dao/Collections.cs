@@ -12,7 +12,6 @@ namespace Microsoft.Office.Interop.Access.Dao
         readonly List<TableDef> items;
         internal TableDefs(List<TableDef> items) { this.items = items; }
         public int Count { get { return items.Count; } }
-        public TableDef this[object index] { get { return Lookup.Find(items, index, x => x.Name, 3265); } }
         public IEnumerator<TableDef> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }

@@ -39,7 +39,7 @@ namespace StandIn
         static int nextProcess = 0x1000;
         static long nextHandle = 0x10010;
 
-        #region 창 관리 (stubs A와의 계약)
+        #region 창 관리
         internal static int NewProcess()
         {
             lock (Sync) return ++nextProcess;

@@ -38,11 +38,6 @@ namespace WeldeniaCustom
             get { return Desktop.Read(Handle, w => w.Owner, IntPtr.Zero); }
         }
 
-        public bool IsVisible
-        {
-            get { return Desktop.IsVisible(Handle); }
-        }
-
         public bool Exists
         {
             get { return Desktop.Read(Handle, w => true, false); }

@@ -49,7 +49,7 @@ namespace StandIn
 
         VBE Vbe { get { return app.VBE; } }
 
-        #region 진입점 (stubs A와의 계약)
+        #region 진입점
         /// <summary>Application.Run: 함수의 값, Sub면 null. 처리되지 않은 오류는 COMException.</summary>
         internal dynamic Run(string name)
         {
