@@ -55,13 +55,15 @@ namespace AccessCMTests
         }
 
         [Fact]
-        public void IsEqualControlDataAndEtcInForm_AcceptsAReorderedSwitch()
+        public void IsEqualControlDataAndEtcInForm_AcceptsAReorderedSwitchOnly()
         {
             XElement data = Data("컨트롤 데이터",
                 Item("목록", 1, Cond("IsEqualControlDataAndEtcInForm", "고객관리", "cbo등급",
                     Flags("IsEqualControlDataAndEtcInForm", "컨트롤 종류", "행 원본", "행 원본 유형", "바운드 열", "탭 인덱스"))),
                 Item("순서만 바꾼 Switch", 1, Cond("IsEqualControlDataAndEtcInForm", "고객관리", "txt구분", Flags("IsEqualControlDataAndEtcInForm", "컨트롤 원본"))),
-                Item("다른 Switch", 1, Cond("IsEqualControlDataAndEtcInForm", "주문관리", "txt크기", Flags("IsEqualControlDataAndEtcInForm", "컨트롤 원본"))));
+                Item("다른 Switch", 1, Cond("IsEqualControlDataAndEtcInForm", "주문관리", "txt크기", Flags("IsEqualControlDataAndEtcInForm", "컨트롤 원본"))),
+                Item("함수를 부르는 Switch", 1, Cond("IsEqualControlDataAndEtcInForm", "고객관리", "txt등급", Flags("IsEqualControlDataAndEtcInForm", "컨트롤 원본"))),
+                Item("원본이 없는 컨트롤", 1, Cond("IsEqualControlDataAndEtcInForm", "고객관리", "txt메모", Flags("IsEqualControlDataAndEtcInForm", "컨트롤 원본"))));
 
             using (TempSet set = new TempSet(data))
             {
@@ -69,12 +71,17 @@ namespace AccessCMTests
                 {
                     db.Named("Control", "txt구분").SetAttributeValue("ControlSource", "=Switch([나이]>=20,\"성인\",[나이]>=60,\"노년\",True,\"미성년\")");
                     db.Named("Control", "txt크기").SetAttributeValue("ControlSource", "=Switch([금액]>=10000,\"큰 주문\",True,\"보통 주문\")");
+                    db.Named("Control", "txt등급").SetAttributeValue("ControlSource", "=Switch(Left([이름],2)=\"홍길\",\"최우수\",True,\"없음\")");
+                    db.Named("Control", "txt메모").SetAttributeValue("ControlSource", "=Switch([나이]>=20,\"성인\",True,\"미성년\")");
                 });
 
                 result.Passed("목록", 1);
                 result.Passed("순서만 바꾼 Switch", 1);
                 result.Failed("다른 Switch", "txt크기 컨트롤의 컨트롤 원본 속성('=Switch([금액]>=10000,\"큰 주문\",True,\"보통 주문\")')"
                     + "이 정답('=Switch([금액]>=10000,\"큰 주문\",True,\"작은 주문\")')과 다릅니다.");
+                result.Failed("함수를 부르는 Switch", "txt등급 컨트롤의 컨트롤 원본 속성('=Switch(Left([이름],2)=\"홍길\",\"최우수\",True,\"없음\")')"
+                    + "이 정답('=Switch(Left([등급],1)=\"A\",\"우수\",True,\"보통\")')과 다릅니다.");
+                result.Failed("원본이 없는 컨트롤", "txt메모 컨트롤의 컨트롤 원본 속성('=Switch([나이]>=20,\"성인\",True,\"미성년\")')이 정답('')과 다릅니다.");
             }
         }
 
@@ -200,6 +207,85 @@ namespace AccessCMTests
                 result.Failed("주문 보기", "cmd주문 컨트롤의 OnClick 이벤트를 실행하는 과정에서 오류가 발생했습니다.\r\n오류 내용: 주문 폼을 열 수 없습니다");
                 Assert.Null(CMEXT.FindInputBoxes());
             }
+        }
+
+        [Fact]
+        public void ActionRunFormEvent_RunsTheFormsEvent_AndFailsOnAFormThatIsNotOpen()
+        {
+            XElement data = Data("폼 이벤트",
+                Item("폼 클릭", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunFormEvent", "고객관리", "OnClick"),
+                    Cond("ActionCheckFormProperty", "주문관리", Flags("ActionCheckFormProperty", "캡션"), "")),
+                Item("폼 로드", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunFormEvent", "고객관리", "OnLoad")),
+                Item("닫힌 폼", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunControlEvent", "고객관리", "cmd주문", "OnClick"),
+                    Cond("ActionRunFormEvent", "고객관리", "OnGotFocus")),
+                Item("다음", 1, Cond("IsEqualQuery", "성인고객")));
+
+            using (TempSet set = new TempSet(data))
+            {
+                CheckResultItem result = set.Grade(db =>
+                {
+                    db.Named("Form", "고객관리").Attribute("OnLoad").Remove();
+                    db.EditModule("고객관리", "cmd주문_Click()\n    DoCmd.OpenForm \"주문관리\"", "cmd주문_Click()\n    DoCmd.Close acForm, \"고객관리\"");
+                });
+
+                result.Passed("폼 클릭", 1);
+                result.Failed("폼 로드", "고객관리 폼의 OnLoad 이벤트가 작성되지 않았습니다.");
+                result.Failed("닫힌 폼", "'고객관리' 폼이 열리지 않았습니다.");
+                result.Passed("다음", 1);
+            }
+        }
+
+        [Fact]
+        public void ActionCheckInputBox_AnswersTwoBoxesInARow_ThenTheTypedFormOpens()
+        {
+            XElement data = Data("입력 상자",
+                Item("카드 폼", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunControlEvent", "고객관리", "cmd회원", "OnClick"),
+                    Cond("ActionCheckInputBox", "True", "True", "홍길동"),
+                    Cond("ActionCheckInputBox", "True", "True", "주문관리"),
+                    Cond("ActionCheckFormProperty", "주문관리", Flags("ActionCheckFormProperty", "캡션"), "")));
+
+            using (TempSet set = new TempSet(data))
+            {
+                set.Grade(set.Submit()).Passed("카드 폼", 1);
+                set.Grade(db => db.EditModule("고객관리", "nm & \" 회원의", "\"")).Failed("카드 폼",
+                    "입력 상자의 내용('카드 폼을 입력하세요')이 정답('홍길동 회원의 카드 폼을 입력하세요')과 다릅니다.");
+            }
+            Assert.Null(CMEXT.FindMessageBoxes());
+        }
+
+        [Fact]
+        public void InputBoxLeftOpenByAnItemThatStoppedEarly_IsNotTakenByTheNextItem()
+        {
+            XElement data = Data("남은 입력 상자",
+                Item("이름", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunControlEvent", "고객관리", "cmd입력", "OnClick"),
+                    Cond("ActionCheckInputBox", "True", "True", "홍길동")),
+                Item("회원", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunControlEvent", "고객관리", "cmd회원", "OnClick"),
+                    Cond("ActionCheckInputBox", "True", "True", "홍길동")));
+
+            using (TempSet set = new TempSet(data))
+            {
+                CheckResultItem result = set.Grade(db =>
+                {
+                    db.Named("Control", "cmd입력").Attribute("OnClick").Remove();
+                    db.EditModule("고객관리", "nm = InputBox(\"회원 이름을 입력하세요\", \"회원 확인\")", "MsgBox \"회원\"");
+                });
+
+                result.Failed("이름", "cmd입력 컨트롤의 OnClick 이벤트가 작성되지 않았습니다.");
+                result.Failed("회원", "입력 상자가 표시되지 않습니다.");
+            }
+            Assert.Null(CMEXT.FindMessageBoxes());
         }
 
         [Fact]

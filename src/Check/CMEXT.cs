@@ -7,16 +7,17 @@ namespace Check
 {
     /// <summary>
     /// Access가 띄운 메시지 상자와 입력 상자를 찾습니다. 대화 상자는 "#32770" 클래스의 창이며,
-    /// "Edit" 자식이 있으면 입력 상자, 없으면 메시지 상자입니다. 찾은 것이 없으면 null을 돌려줍니다.
+    /// "Edit" 자식이 있으면 입력 상자, 없으면 메시지 상자입니다. 메시지 상자로는 입력 상자까지 모든 대화 상자를
+    /// 찾습니다 (입력 상자를 닫으면 취소됩니다). 찾은 것이 없으면 null을 돌려줍니다.
     /// </summary>
     public static class CMEXT
     {
         private const string DialogClassName = "#32770";
 
-        /// <summary>모든 메시지 상자입니다. (오래된 것부터)</summary>
+        /// <summary>모든 메시지 상자입니다. (입력 상자 포함, 오래된 것부터)</summary>
         public static IMessageBox[] FindMessageBoxes()
         {
-            return OrNull(FindDialogs(false).Select(w => (IMessageBox)new MessageBoxWindow(w)));
+            return OrNull(FindDialogs(null).Select(w => (IMessageBox)new MessageBoxWindow(w)));
         }
 
         /// <summary>제목이 ownerCaption인 창이 소유한 메시지 상자들입니다.</summary>
@@ -27,7 +28,7 @@ namespace Check
                 return null;
 
             HashSet<IntPtr> handles = new HashSet<IntPtr>(owners.Select(w => w.Handle));
-            return OrNull(FindDialogs(false).Where(w => handles.Contains(w.Owner)).Select(w => (IMessageBox)new MessageBoxWindow(w)));
+            return OrNull(FindDialogs(null).Where(w => handles.Contains(w.Owner)).Select(w => (IMessageBox)new MessageBoxWindow(w)));
         }
 
         /// <summary>owner 창이 소유한 첫 입력 상자입니다. owner가 IntPtr.Zero이면 아무 입력 상자나 찾습니다.</summary>
@@ -43,13 +44,14 @@ namespace Check
             return OrNull(FindDialogs(true).Select(w => (IInputBox)new InputBoxWindow(w)));
         }
 
-        private static IEnumerable<Window> FindDialogs(bool isInputBox)
+        /// <summary>isInputBox가 null이면 모든 대화 상자입니다.</summary>
+        private static IEnumerable<Window> FindDialogs(bool? isInputBox)
         {
             Window[] dialogs = Window.FindWindow(DialogClassName, null);
             if (dialogs == null)
                 return Enumerable.Empty<Window>();
 
-            return dialogs.Where(w => w.Exists && (FindChild(w, "Edit") != null) == isInputBox).ToArray();
+            return dialogs.Where(w => w.Exists && (isInputBox == null || (FindChild(w, "Edit") != null) == isInputBox)).ToArray();
         }
 
         private static T[] OrNull<T>(IEnumerable<T> items)

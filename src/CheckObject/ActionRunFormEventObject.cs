@@ -13,6 +13,7 @@ namespace AccessCM2007.CheckObject
         private const string EXCEPTION_MSG_NO_SOURCE_FORM_OPEN = "이 시나리오 액션은 폼이 열린 상태에서만 사용할 수 있습니다. 채점 내용을 수정해야 합니다.";
 
         private const string EXCEPTION_MSG_NO_FORM = "{0} 폼이 없습니다.";
+        private const string EXCEPTION_MSG_NO_OPEN_FORM = "'{0}' 폼이 열리지 않았습니다.";
         private const string EXCEPTION_MSG_NO_EVENT = "{0} 폼의 {1} 이벤트가 작성되지 않았습니다.";
         private const string EXCEPTION_MSG_SOURCE_EVENT_ERROR = "정답 파일의 {0} 폼의 {1} 이벤트를 실행하는 과정에서 오류가 발생했습니다.\r\n오류 내용: {2}";
         private const string EXCEPTION_MSG_EVENT_ERROR = "{0} 폼의 {1} 이벤트를 실행하는 과정에서 오류가 발생했습니다.\r\n오류 내용: {2}";
@@ -86,6 +87,8 @@ namespace AccessCM2007.CheckObject
                 ACMForm destForm = dest.GetForm(formName);
                 if (destForm == null)
                     throw new CheckException(string.Format(EXCEPTION_MSG_NO_FORM, formName));
+                if (!destForm.IsFormOpen)
+                    throw new CheckException(string.Format(EXCEPTION_MSG_NO_OPEN_FORM, formName));
 
                 ACMDynamicForm destDynForm = destForm.GetDynamicForm();
                 switch (eventName)

@@ -1101,15 +1101,14 @@ namespace AccessCM2007.CheckObject
                                     // with "=Switch", is a mismatch retried as an unordered
                                     // comparison of the Switch arguments. Any other difference in
                                     // this property still fails.
-                                    if (src_value.StartsWith("=Switch") && dest_value.StartsWith("=Switch"))
+                                    if (src_value != null && dest_value != null && src_value.StartsWith("=Switch") && dest_value.StartsWith("=Switch"))
                                     {
-                                        // Element [1] is the text between the first '(' and the
-                                        // next '(' or ')', so a nested parenthesis inside the
-                                        // arguments cuts the list short. For example,
+                                        // The arguments are the text between the first '(' and the
+                                        // last ')', split on ','. For example,
                                         // "=Switch([a]>1,\"X\",True,\"Y\")" gives the four parts
                                         // [a]>1, "X", True and "Y".
-                                        string[] src_parts = src_value.Split(new char[] { '(', ')' })[1].Split(new char[] { ',' }); //문자열을 ('(' or ')')로 먼저 나누면 ( ) 안쪽 문자열만 나옴 그 다음으로 , 기준으로 나누면 ,로 구분된 항목이 모두 나온다
-                                        string[] dest_parts = dest_value.Split(new char[] { '(', ')' })[1].Split(new char[] {','});
+                                        string[] src_parts = src_value.Substring(src_value.IndexOf('(') + 1, src_value.LastIndexOf(')') - src_value.IndexOf('(') - 1).Split(new char[] { ',' }); //첫 '('와 마지막 ')' 사이의 문자열을 , 기준으로 나누면 ,로 구분된 항목이 모두 나온다
+                                        string[] dest_parts = dest_value.Substring(dest_value.IndexOf('(') + 1, dest_value.LastIndexOf(')') - dest_value.IndexOf('(') - 1).Split(new char[] {','});
                                         int iCount = 0;
                                         //사본의 항목 중 정답에 있는 항목 수를 세어서 항목 구성이 같으면 맞는 값으로 처리해줘서 불필요하게 감점하지 않는다.
                                         foreach(string str in dest_parts)

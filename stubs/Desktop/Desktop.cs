@@ -21,6 +21,8 @@ namespace StandIn
         internal readonly List<DesktopWindow> Children = new List<DesktopWindow>();
         /// <summary>대화 상자 상태: 0 열림, 1 확인, 2 취소/닫힘, 3 프로세스 종료</summary>
         internal int State;
+        /// <summary>대화 상자가 막고 있는 스레드</summary>
+        internal Thread Waiter;
     }
 
     /// <summary>대화 상자를 기다리던 스레드가 프로세스 종료(Kill)로 풀려났을 때 던져진다. VBA의 On Error로 잡히지 않는다.</summary>
@@ -36,6 +38,7 @@ namespace StandIn
         static readonly object Sync = new object();
         static readonly List<DesktopWindow> windows = new List<DesktopWindow>();   // 생성 순서
         static readonly HashSet<int> dead = new HashSet<int>();
+        static readonly HashSet<Thread> running = new HashSet<Thread>();   // VBA를 실행 중인 스레드
         static int nextProcess = 0x1000;
         static long nextHandle = 0x10010;
 
@@ -88,6 +91,17 @@ namespace StandIn
         internal static bool IsAlive(int process)
         {
             lock (Sync) return !dead.Contains(process);
+        }
+
+        /// <summary>이 스레드의 VBA 실행이 시작됨/끝남 (VbaEngine의 가장 바깥 진입점)</summary>
+        internal static void BeginRun()
+        {
+            lock (Sync) running.Add(Thread.CurrentThread);
+        }
+
+        internal static void EndRun()
+        {
+            lock (Sync) { running.Remove(Thread.CurrentThread); Monitor.PulseAll(Sync); }
         }
         #endregion
 
@@ -174,6 +188,9 @@ namespace StandIn
             }
         }
 
+        /// <summary>
+        /// 대화 상자를 닫고, Access처럼 풀려난 VBA 실행이 끝나거나 다음 대화 상자를 띄울 때까지(5초까지) 기다린다.
+        /// </summary>
         static void EndDialog(DesktopWindow dialog, int state)
         {
             dialog.State = state;
@@ -181,6 +198,10 @@ namespace StandIn
             foreach (DesktopWindow c in dialog.Children)
                 windows.Remove(c);
             Monitor.PulseAll(Sync);
+
+            DateTime until = DateTime.Now.AddSeconds(5);
+            while (running.Contains(dialog.Waiter) && !windows.Any(w => w.Waiter == dialog.Waiter) && DateTime.Now < until)
+                Monitor.Wait(Sync, until - DateTime.Now);
         }
         #endregion
 
@@ -196,10 +217,12 @@ namespace StandIn
                 if (dead.Contains(process))
                     throw new ProcessKilledException();
                 DesktopWindow dialog = Create(process, DialogClass, caption, owner, null, true);
+                dialog.Waiter = Thread.CurrentThread;
                 Create(process, "Static", prompt, IntPtr.Zero, dialog, true);
                 DesktopWindow edit = editText == null ? null : Create(process, "Edit", editText, IntPtr.Zero, dialog, true);
                 foreach (string b in buttons)
                     Create(process, "Button", b, IntPtr.Zero, dialog, true);
+                Monitor.PulseAll(Sync);     // 앞의 대화 상자를 닫고 기다리는 쪽에 알린다
 
                 while (dialog.State == 0)
                     Monitor.Wait(Sync);

@@ -55,7 +55,10 @@ namespace WeldeniaCustom
             return Desktop.TopLevel(className, captions).Select(h => new Window(h, null)).ToArray();
         }
 
-        /// <summary>대화 상자는 취소로 닫고(기다리던 스레드가 풀림), 그 밖의 창은 숨긴다.</summary>
+        /// <summary>
+        /// 대화 상자는 취소로 닫고(기다리던 스레드가 풀림, 그 VBA 실행이 끝나거나 다음 대화 상자를 띄우면 돌아온다),
+        /// 그 밖의 창은 숨긴다.
+        /// </summary>
         public void Close()
         {
             Desktop.Close(Handle);
@@ -72,7 +75,7 @@ namespace WeldeniaCustom
             Desktop.KillProcessOf(Handle);
         }
 
-        /// <summary>단추를 누른다 (확인 = OK, 취소 = Cancel). 그 대화 상자는 닫힌다.</summary>
+        /// <summary>단추를 누른다 (확인 = OK, 취소 = Cancel). 그 대화 상자는 닫히고, Close처럼 돌아온다.</summary>
         public void Click()
         {
             Desktop.Click(Handle);

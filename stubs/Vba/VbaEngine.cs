@@ -118,7 +118,8 @@ namespace StandIn
         /// </summary>
         object Enter(Func<object> body, Func<VbaError, Exception> onError)
         {
-            entryDepth++;
+            if (entryDepth++ == 0)
+                Desktop.BeginRun();
             try
             {
                 return body();
@@ -138,7 +139,8 @@ namespace StandIn
             }
             finally
             {
-                entryDepth--;
+                if (--entryDepth == 0)
+                    Desktop.EndRun();
             }
         }
 
