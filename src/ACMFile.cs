@@ -55,7 +55,6 @@ namespace AccessCM2007
             ProgressItem formItem = new ProgressItem("폼 읽기", item);
             ProgressItem reportItem = new ProgressItem("보고서 읽기", item);
 
-            Application = app;
             ((_Application)app).OpenCurrentDatabase(filename, false, password);
             Database db = app.CurrentDb();
 
@@ -182,6 +181,8 @@ namespace AccessCM2007
                 }
             }
 
+            // app is handed over only once the file is read: until then the caller still quits it.
+            Application = app;
             item.Done(name + " 읽기를 완료했습니다.");
         }
 
@@ -204,7 +205,7 @@ namespace AccessCM2007
         {
             // Disposed makes repeated calls, including the one from the finalizer, do nothing
             // after the first.
-            if (!Disposed) 
+            if (!Disposed && Application != null) 
             {
                 // The window handle is read before Application is cleared below, because the
                 // window is killed only after Quit.
@@ -351,6 +352,7 @@ namespace AccessCM2007
 
             if (rs.RecordCount == 0)
             {
+                rs.Close();
                 return null;
             }
             else
@@ -371,11 +373,14 @@ namespace AccessCM2007
                     if (s.EndsWith(","))
                         s = s.Substring(0, s.Length - 1);
 
+                    rs.Close();
                     return s;
                 }
                 else
                 {
-                    return Convert.ToString(rs.Fields[_field].Value);
+                    string value = Convert.ToString(rs.Fields[_field].Value);
+                    rs.Close();
+                    return value;
                 }
             }
         }

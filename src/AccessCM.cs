@@ -426,11 +426,15 @@ namespace AccessCM2007
                         dbSource.Dispose();
                         dbSource = null;
                     }
+                    else if (appSource != null)
+                        appSource.Quit(AcQuitOption.acQuitSaveAll);
                     if (dbTarget != null)
                     {
                         dbTarget.Dispose();
                         dbTarget = null;
                     }
+                    else if (appTarget != null)
+                        appTarget.Quit(AcQuitOption.acQuitSaveAll);
                 }
             }
             total.Done(PROGRESS_ALL_END);
@@ -842,13 +846,14 @@ namespace AccessCM2007
                     throw new FileNotFoundException(info.ExamFilename);
 
                 ReadOptions option = new ReadOptions { Encoding = Encoding.Default };
-                ZipFile extractFile = ZipFile.Read(info.ExamFilename, option);
-
-                extractFile.ExtractAll(_dir, ExtractExistingFileAction.OverwriteSilently);
-                foreach (string filename in extractFile.EntryFileNames)
+                using (ZipFile extractFile = ZipFile.Read(info.ExamFilename, option))
                 {
-                    if (filename.ToLower().EndsWith(".accdb"))
-                        return filename;
+                    extractFile.ExtractAll(_dir, ExtractExistingFileAction.OverwriteSilently);
+                    foreach (string filename in extractFile.EntryFileNames)
+                    {
+                        if (filename.ToLower().EndsWith(".accdb"))
+                            return filename;
+                    }
                 }
 
                 return null;
@@ -1537,7 +1542,7 @@ namespace AccessCM2007
                 return "네온 없음";
 
             string result = GetColorString(glow.Color.RGB) +
-                ", 크기: " + glow.Radius + " pt, 투명도: " + (int)(glow.Radius * 100) + "%";
+                ", 크기: " + glow.Radius + " pt, 투명도: " + (int)(glow.Transparency * 100) + "%";
             return result;
         }
         #endregion
@@ -1793,13 +1798,13 @@ namespace AccessCM2007
             switch (length)
             {
                 case Microsoft.Office.Core.MsoArrowheadLength.msoArrowheadShort:
-                    size *= 0;
+                    size += 0;
                     break;
                 case Microsoft.Office.Core.MsoArrowheadLength.msoArrowheadLengthMedium:
                     size += 3;
                     break;
                 case Microsoft.Office.Core.MsoArrowheadLength.msoArrowheadLong:
-                    size *= 6;
+                    size += 6;
                     break;
                 case Microsoft.Office.Core.MsoArrowheadLength.msoArrowheadLengthMixed:
                     return null;
@@ -1957,13 +1962,13 @@ namespace AccessCM2007
             try
             {
                 foreach (string formName in forms)
-                    app.DoCmd.Close(Microsoft.Office.Interop.Access.AcObjectType.acForm, formName, AcCloseSave.acSavePrompt);
+                    app.DoCmd.Close(Microsoft.Office.Interop.Access.AcObjectType.acForm, formName, AcCloseSave.acSaveNo);
             }
             catch { }
             try
             {
                 foreach (string reportName in reports)
-                    app.DoCmd.Close(Microsoft.Office.Interop.Access.AcObjectType.acReport, reportName, AcCloseSave.acSavePrompt);
+                    app.DoCmd.Close(Microsoft.Office.Interop.Access.AcObjectType.acReport, reportName, AcCloseSave.acSaveNo);
             }
             catch { }
             
@@ -2144,8 +2149,9 @@ namespace AccessCM2007
                 ProcedureParam p = param as ProcedureParam;
                 p.Result = p.Application.Run(p.Argument);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                (param as ProcedureParam).Result = ex.Message;
             }
         }
 

@@ -144,16 +144,26 @@ namespace AccessCMTests
         [InlineData("no password", "해당 파일은 채점 서비스를 제공하지 않는 파일입니다.")]
         [InlineData("other password", "해당 파일은 채점 서비스를 제공하지 않는 파일입니다.")]
         [InlineData("not a database", "해당 파일은 액세스 파일이 아닙니다.")]
+        [InlineData("locked answer", "암호가 올바르지 않습니다.")]
         public void Check_RefusesAFileItCannotGrade(string kind, string message)
         {
             using (TempSet set = new TempSet(QueryData()))
             {
                 string file = kind == "no password" ? set.Submit(null, null)
                     : kind == "other password" ? set.Submit(null, "other")
+                    : kind == "locked answer" ? set.Submit()
                     : set.Submit(db => db.Root.Name = "NotADatabase");
+                if (kind == "locked answer")        // 정답 파일을 읽다가 실패한다
+                {
+                    XDocument answer = XDocument.Load(Path.Combine(set.Dir, "answer.accdb"));
+                    answer.Root.SetAttributeValue("Password", "locked");
+                    answer.Save(Path.Combine(set.Dir, "answer.accdb"));
+                }
+                int running = WeldeniaCustom.Window.FindWindow("OMain", null).Length;
 
                 InCheckingException ex = Assert.Throws<InCheckingException>(() => set.Grade(file));
                 Assert.Equal(message, ex.InnerException.Message);
+                Assert.Equal(running, WeldeniaCustom.Window.FindWindow("OMain", null).Length);     // 두 액세스 모두 끝났다
             }
         }
 

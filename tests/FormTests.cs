@@ -82,6 +82,17 @@ namespace AccessCMTests
                 result.Failed("함수를 부르는 Switch", "txt등급 컨트롤의 컨트롤 원본 속성('=Switch(Left([이름],2)=\"홍길\",\"최우수\",True,\"없음\")')"
                     + "이 정답('=Switch(Left([등급],1)=\"A\",\"우수\",True,\"보통\")')과 다릅니다.");
                 result.Failed("원본이 없는 컨트롤", "txt메모 컨트롤의 컨트롤 원본 속성('=Switch([나이]>=20,\"성인\",True,\"미성년\")')이 정답('')과 다릅니다.");
+
+                // 정답의 항목을 되풀이하거나 정답에 없는 항목을 덧붙인 Switch
+                result = set.Grade(db =>
+                {
+                    db.Named("Control", "txt구분").SetAttributeValue("ControlSource", "=Switch([나이]>=60,\"노년\",[나이]>=60,\"노년\",[나이]>=20,\"성인\")");
+                    db.Named("Control", "txt크기").SetAttributeValue("ControlSource", "=Switch([금액]>=10000,\"큰 주문\",True,\"작은 주문\",[금액]<0,\"환불\")");
+                });
+                result.Failed("순서만 바꾼 Switch", "txt구분 컨트롤의 컨트롤 원본 속성('=Switch([나이]>=60,\"노년\",[나이]>=60,\"노년\",[나이]>=20,\"성인\")')"
+                    + "이 정답('=Switch([나이]>=60,\"노년\",[나이]>=20,\"성인\",True,\"미성년\")')과 다릅니다.");
+                result.Failed("다른 Switch", "txt크기 컨트롤의 컨트롤 원본 속성('=Switch([금액]>=10000,\"큰 주문\",True,\"작은 주문\",[금액]<0,\"환불\")')"
+                    + "이 정답('=Switch([금액]>=10000,\"큰 주문\",True,\"작은 주문\")')과 다릅니다.");
             }
         }
 
@@ -156,7 +167,10 @@ namespace AccessCMTests
                 Item("포함된 매크로", 1, Cond("CanWorkControlEventInForm", "고객관리", "cmd포함", "OnClick", "폼 열기", "주문관리")),
                 Item("포커스", 1,
                     Cond("ActionFormOpen", "고객관리", "폼 보기"),
-                    Cond("ActionRunControlEvent", "고객관리", "txt메모", "OnGotFocus")));
+                    Cond("ActionRunControlEvent", "고객관리", "txt메모", "OnGotFocus")),
+                Item("매크로 대신 프로시저", 1,        // 정답은 매크로, 사용자는 Cancel 인자를 받는 프로시저
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunControlEvent", "고객관리", "txt이름", "BeforeUpdate")));
 
             using (TempSet set = new TempSet(data))
             {
@@ -164,11 +178,14 @@ namespace AccessCMTests
                 {
                     db.Named("Control", "cmd포함").SetAttributeValue("OnClickEmMacro", "DoCmd.OpenReport \"고객보고서\"");
                     db.EditModule("고객관리", "s = \"메모\"", "Err.Raise 13");
+                    db.Named("Control", "txt이름").SetAttributeValue("BeforeUpdate", "[Event Procedure]");
+                    db.EditModule("고객관리", "Private Sub txt메모_GotFocus()", "Private Sub txt이름_BeforeUpdate(Cancel As Integer)\n    Cancel = 0\nEnd Sub\n\nPrivate Sub txt메모_GotFocus()");
                 });
 
                 result.Passed("매크로", 1);
                 result.Failed("포함된 매크로", "주문관리 폼이 열리지 않았습니다.");
                 Assert.StartsWith("txt메모 컨트롤의 OnGotFocus 이벤트를 실행하는 과정에서 오류가 발생했습니다.\r\n오류 내용: 런타임 오류 '13'", result.Find("포커스").Description);
+                result.Passed("매크로 대신 프로시저", 1);
             }
         }
 
@@ -224,13 +241,18 @@ namespace AccessCMTests
                     Cond("ActionFormOpen", "고객관리", "폼 보기"),
                     Cond("ActionRunControlEvent", "고객관리", "cmd주문", "OnClick"),
                     Cond("ActionRunFormEvent", "고객관리", "OnGotFocus")),
-                Item("다음", 1, Cond("IsEqualQuery", "성인고객")));
+                Item("다음", 1, Cond("IsEqualQuery", "성인고객")),
+                Item("매크로 대신 프로시저", 1,
+                    Cond("ActionFormOpen", "고객관리", "폼 보기"),
+                    Cond("ActionRunFormEvent", "고객관리", "BeforeUpdate")));
 
             using (TempSet set = new TempSet(data))
             {
                 CheckResultItem result = set.Grade(db =>
                 {
                     db.Named("Form", "고객관리").Attribute("OnLoad").Remove();
+                    db.Named("Form", "고객관리").SetAttributeValue("BeforeUpdate", "[Event Procedure]");
+                    db.EditModule("고객관리", "Private Sub Form_Click()", "Private Sub Form_BeforeUpdate(Cancel As Integer)\n    Cancel = 0\nEnd Sub\n\nPrivate Sub Form_Click()");
                     db.EditModule("고객관리", "cmd주문_Click()\n    DoCmd.OpenForm \"주문관리\"", "cmd주문_Click()\n    DoCmd.Close acForm, \"고객관리\"");
                 });
 
@@ -238,6 +260,7 @@ namespace AccessCMTests
                 result.Failed("폼 로드", "고객관리 폼의 OnLoad 이벤트가 작성되지 않았습니다.");
                 result.Failed("닫힌 폼", "'고객관리' 폼이 열리지 않았습니다.");
                 result.Passed("다음", 1);
+                result.Passed("매크로 대신 프로시저", 1);
             }
         }
 

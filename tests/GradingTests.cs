@@ -137,12 +137,13 @@ namespace AccessCMTests
         [Fact]
         public void CanWorkValidationRule_TriesTheRuleWithARealUpdate()
         {
-            // 넷째 인자 "성공": 값이 들어가야 맞다, 그 밖: 규칙이 값을 막아야 맞다 (CanWorkValidationRuleObject의 코드대로)
+            // 넷째 인자 "성공": 규칙이 값을 막아야 맞다, 그 밖: 값이 들어가야 맞다
             XElement data = Data("유효성 검사",
-                Item("막음", 1, Cond("CanWorkValidationRule", "고객", "나이", "-5", "실패")),
-                Item("받음", 1, Cond("CanWorkValidationRule", "고객", "나이", "30", "성공")),
-                Item("규칙 없음", 1, Cond("CanWorkValidationRule", "주문", "금액", "-1", "성공")),
-                Item("규칙 틀림", 1, Cond("CanWorkValidationRule", "고객", "등급", "C", "실패")));
+                Item("막음", 1, Cond("CanWorkValidationRule", "고객", "나이", "-5", "성공")),
+                Item("받음", 1, Cond("CanWorkValidationRule", "고객", "나이", "30", "실패")),    // 첫 행의 빈 나이를 되돌린다
+                Item("규칙 없음", 1, Cond("CanWorkValidationRule", "주문", "금액", "-1", "실패")),
+                Item("규칙 틀림", 1, Cond("CanWorkValidationRule", "고객", "등급", "C", "성공")),
+                Item("테이블 없음", 1, Cond("CanWorkValidationRule", "상품", "상품명", "x", "성공")));
 
             using (TempSet set = new TempSet(data))
             {
@@ -150,12 +151,16 @@ namespace AccessCMTests
                 {
                     db.Named("Field", "금액").Attribute("ValidationRule").Remove();
                     db.Named("Field", "등급").SetAttributeValue("ValidationRule", "Is Not Null");
+                    db.Named("Table", "고객").Element("Row").Elements("Value").ElementAt(2).ReplaceWith(new XElement("Value"));
+                    db.Named("Relation", "상품주문").Remove();
+                    db.Named("Table", "상품").Remove();
                 });
 
                 result.Passed("막음", 1);
                 result.Passed("받음", 1);
                 result.Failed("규칙 없음", "유효성 검사 규칙을 작성하지 않았습니다.");
                 result.Failed("규칙 틀림", "유효성 검사 규칙이 잘못됐습니다.\r\n사용자: Is Not Null\r\n정답: In (\"A\",\"B\")");
+                result.Failed("테이블 없음", "'상품' 테이블 정의가 없습니다.");      // 채점 정보의 오류가 아니라 오답
             }
         }
 

@@ -88,15 +88,16 @@ namespace AccessCM2007.CheckObject
                         // the scenario is wrong.
                         if (string.IsNullOrEmpty(cevent))
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_EVENT, formName, controlName, controlEvent));
-                        // blockCode is not reset afterwards, so once it is cleared here the
-                        // learner pass below also runs without it.
-                        if (AccessCM.IsNotEventProcedure(cevent)) blockCode = string.Empty;
+                        // The answer's setting decides the suffix for the answer pass only; the
+                        // learner pass below decides it from its own setting.
+                        string srcBlockCode = blockCode;
+                        if (AccessCM.IsNotEventProcedure(cevent)) srcBlockCode = string.Empty;
                         Microsoft.Office.Interop.Access.Module formModule = srcForm.GetForm().Module;
                         // The form is selected first so that it is the active object when its
                         // module code runs.
                         src.Application.DoCmd.SelectObject(AcObjectType.acForm, formName);
                         // RunEvent returns true on failure, with the reason in error.
-                        if (AccessCM.RunEvent(src.Application, formModule, (cevent + blockCode), out error))
+                        if (AccessCM.RunEvent(src.Application, formModule, (cevent + srcBlockCode), out error))
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_SOURCE_EVENT_ERROR, controlName, controlEvent, error));
                         break;
                 }

@@ -71,14 +71,15 @@ namespace AccessCM2007.CheckObject
                         if (string.IsNullOrEmpty(src_eventProcStr))
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_EVENT, formName, eventName));
 
-                        // noEvenMsg is shared with the examinee call, so once it is cleared here
-                        // it stays empty there too.
+                        // The answer's setting decides the suffix for the answer call only; the
+                        // examinee call below decides it from its own setting.
+                        string srcNoEvenMsg = noEvenMsg;
                         if (AccessCM.IsNotEventProcedure(src_eventProcStr))
-                            noEvenMsg = string.Empty;
+                            srcNoEvenMsg = string.Empty;
 
                         Module srcModule = srcForm.GetForm().Module;
                         src.Application.DoCmd.SelectObject(AcObjectType.acForm, formName);
-                        if (AccessCM.RunEvent(src.Application, srcModule, src_eventProcStr + noEvenMsg, out errorMsg))
+                        if (AccessCM.RunEvent(src.Application, srcModule, src_eventProcStr + srcNoEvenMsg, out errorMsg))
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_SOURCE_EVENT_ERROR, formName, eventName, errorMsg));
                         break;
                 }

@@ -50,11 +50,11 @@ namespace AccessCM2007.CheckObject
 
                 ACMFieldDef srcFielddef = srcTabledef.GetField(fieldName);
                 if (srcFielddef == null)
-                    throw new CheckException(string.Format(EXCEPTION_MSG_NO_SOURCE_FIELD, fieldName));
+                    throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_FIELD, fieldName));
 
                 ACMTableDef destTabledef = dest.GetTableDef(tableName);
                 if (destTabledef == null)
-                    throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_TABLE, tableName));
+                    throw new CheckException(string.Format(EXCEPTION_MSG_NO_TABLE, tableName));
 
                 ACMFieldDef destFielddef = destTabledef.GetField(fieldName);
                 if (destFielddef == null)
@@ -83,14 +83,16 @@ namespace AccessCM2007.CheckObject
                     // Only the first row is used. Its key and current value are kept so the value
                     // can be written back afterwards.
                     string key = AccessCM.GetPropertyString(rst.Fields[primaryName], "Value");
-                    string val = AccessCM.GetPropertyString(rst.Fields[fieldName], "Value");
+                    string val = Convert.IsDBNull(rst.Fields[fieldName].Value) ? null : AccessCM.GetPropertyString(rst.Fields[fieldName], "Value");
+                    rst.Close();
                     ACMFieldDef fieldDef = destTabledef.GetField(primaryName);
 
                     // The format is built in two passes. For a numeric key and a text field, table
                     // T, field F, value x and key 7 give "UPDATE [T] SET [F]='x' WHERE [K]=7;".
                     string ufstr = "UPDATE [{0}] SET [{1}]=" + GetValueArgument(2, destFielddef) + " WHERE [{3}]=" + GetValueArgument(4, fieldDef) + ";";
                     string ufq1 = string.Format(ufstr, tableName, fieldName, EscapeValue(validationRule), primaryName, EscapeValue(key));
-                    string ufq2 = string.Format(ufstr, tableName, fieldName, EscapeValue(val), primaryName, EscapeValue(key));
+                    // An empty (Null) value is written back as NULL.
+                    string ufq2 = string.Format(val == null ? ufstr.Replace(GetValueArgument(2, destFielddef), "NULL") : ufstr, tableName, fieldName, EscapeValue(val), primaryName, EscapeValue(key));
                     try
                     {
                         // dbFailOnError makes a rule violation raise a COMException with nothing
@@ -101,7 +103,7 @@ namespace AccessCM2007.CheckObject
                         // Reaching here means the value was accepted, which fails when a rejection
                         // was expected. This CheckException is not caught by the COMException
                         // handler.
-                        if (!isSuccess)
+                        if (isSuccess)
                             throw new CheckException(string.Format(EXCEPTION_MSG_INVALID, destFielddef.ValidationRule, srcFielddef.ValidationRule));
                     }
                     catch (System.Runtime.InteropServices.COMException err)
@@ -110,7 +112,7 @@ namespace AccessCM2007.CheckObject
                         // other COM error becomes a failure carrying its message.
                         if (err.ErrorCode == unchecked((int)(0x800A0CF4)) || err.ErrorCode == unchecked((int)(0x800A0CF5)))
                         {
-                            if (isSuccess)
+                            if (!isSuccess)
                                 throw new CheckException(string.Format(EXCEPTION_MSG_INVALID, destFielddef.ValidationRule, srcFielddef.ValidationRule));
 
                             comment = string.Empty;
@@ -119,6 +121,8 @@ namespace AccessCM2007.CheckObject
                         throw new CheckException(err.Message);
                     }
                 }
+                else
+                    rst.Close();
                 comment = string.Empty;
                 return true;
             }

@@ -1110,21 +1110,23 @@ namespace AccessCM2007.CheckObject
                                         string[] src_parts = src_value.Substring(src_value.IndexOf('(') + 1, src_value.LastIndexOf(')') - src_value.IndexOf('(') - 1).Split(new char[] { ',' }); //첫 '('와 마지막 ')' 사이의 문자열을 , 기준으로 나누면 ,로 구분된 항목이 모두 나온다
                                         string[] dest_parts = dest_value.Substring(dest_value.IndexOf('(') + 1, dest_value.LastIndexOf(')') - dest_value.IndexOf('(') - 1).Split(new char[] {','});
                                         int iCount = 0;
+                                        List<string> src_rest = src_parts.ToList();
                                         //사본의 항목 중 정답에 있는 항목 수를 세어서 항목 구성이 같으면 맞는 값으로 처리해줘서 불필요하게 감점하지 않는다.
                                         foreach(string str in dest_parts)
                                         {
-                                            // Each copy part found anywhere among the answer parts
-                                            // adds one, once per occurrence. Copy parts not in the
-                                            // answer add nothing. The match is exact, so a space
-                                            // after a comma makes a part differ.
-                                            if (src_parts.Contains(str))
+                                            // Each copy part takes one answer part not yet taken
+                                            // and adds one. Copy parts not in the answer, or
+                                            // repeated more often than there, add nothing. The
+                                            // match is exact, so a space after a comma makes a
+                                            // part differ.
+                                            if (src_rest.Remove(str))
                                                 iCount++;
                                         }
                                         // Example: answer parts [a]>1, "X", True, "Y" and copy
                                         // "=Switch(True,\"Y\",[a]>1,\"X\")" count 4 of 4, so the
                                         // reordered copy passes. The continue moves on to the next
                                         // property and skips the throw below.
-                                        if (iCount == src_parts.Length) //정답의 항목 수만큼 일치하면 OK
+                                        if (iCount == src_parts.Length && dest_parts.Length == src_parts.Length) //정답의 항목 수만큼 일치하고 항목 수가 같으면 OK
                                             continue;
                                     } 
                                 }

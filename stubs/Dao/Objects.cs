@@ -132,6 +132,11 @@ namespace Microsoft.Office.Interop.Access.Dao
 
         public int RecordCount { get; private set; }
         public Fields Fields { get; private set; }
+
+        /// <summary>행은 열 때 모두 읽어 두었으므로 닫아도 놓을 것이 없다.</summary>
+        public void Close()
+        {
+        }
     }
 
     /// <summary>파일이 준 속성만 있다. 없는 속성을 읽으면 COMException(3270).</summary>

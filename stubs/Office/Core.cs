@@ -52,6 +52,6 @@ namespace Microsoft.Office.Core
         MsoTextStrike Strike { get; set; }
         FillFormat Fill { get; }
     }
-    public interface GlowFormat { float Radius { get; set; } ColorFormat Color { get; } }
+    public interface GlowFormat { float Radius { get; set; } float Transparency { get; set; } ColorFormat Color { get; } }
     public interface SoftEdgeFormat { MsoSoftEdgeType Type { get; set; } }
 }
