@@ -55,7 +55,7 @@ namespace AccessCM2007
             ProgressItem formItem = new ProgressItem("폼 읽기", item);
             ProgressItem reportItem = new ProgressItem("보고서 읽기", item);
 
-            ((_Application)app).OpenCurrentDatabase(filename, false, password);
+            app.OpenCurrentDatabase(filename, false, password);
             Database db = app.CurrentDb();
 
             if (db == null)
@@ -225,7 +225,7 @@ namespace AccessCM2007
 
                     try
                     {
-                        ((_Application)Application).Quit(AcQuitOption.acQuitSaveAll);
+                        Application.Quit(AcQuitOption.acQuitSaveAll);
                     }
                     catch (Exception)
                     {

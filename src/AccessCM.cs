@@ -562,8 +562,7 @@ namespace AccessCM2007
             {
                 sr.Close();
                 ms.Close();
-                Exception exception = new Exception("데이터를 읽는 중에 오류가 발생했습니다.", ex);
-                throw exception;
+                throw new Exception("데이터를 읽는 중에 오류가 발생했습니다.", ex);
             }
             finally
             {
@@ -618,8 +617,7 @@ namespace AccessCM2007
             {
                 sr.Close();
                 fs.Close();
-                Exception exception = new Exception("데이터를 읽는 중에 오류가 발생했습니다.", ex);
-                throw exception;
+                throw new Exception("데이터를 읽는 중에 오류가 발생했습니다.", ex);
             }
             finally
             {
@@ -892,8 +890,6 @@ namespace AccessCM2007
         /// <returns>Access 창 핸들</returns>
         public int OpenDocument(string _filepath, int _index, out object _app)
         {
-            Guid accessClassId = // to get the class type
-                    new Guid("73A4C9C1-D68D-11D0-98BF-00A0C90DC8D9");
             // create an access application type
             Microsoft.Office.Interop.Access.Application accessApp = 
                 new Microsoft.Office.Interop.Access.Application();
@@ -913,8 +909,6 @@ namespace AccessCM2007
             // 액세스 체크
             try
             {
-                Guid accessClassId = // to get the class type
-                    new Guid("73A4C9C1-D68D-11D0-98BF-00A0C90DC8D9");
                 // create an access application type
                 Microsoft.Office.Interop.Access.Application accessApp =
                     new Microsoft.Office.Interop.Access.Application();
@@ -945,8 +939,6 @@ namespace AccessCM2007
         {
             try
             {
-                Guid accessClassId = // to get the class type
-                    new Guid("73A4C9C1-D68D-11D0-98BF-00A0C90DC8D9");
                 // create an access application type
                 Microsoft.Office.Interop.Access.Application accessApp =
                     new Microsoft.Office.Interop.Access.Application();
@@ -1537,8 +1529,7 @@ namespace AccessCM2007
         #region 네온 처리
         internal static string GetShapeNeonProperty(Microsoft.Office.Core.GlowFormat glow)
         {
-            int cast = (int)glow.Radius;
-            if (cast == int.MinValue)
+            if ((int)glow.Radius == int.MinValue)
                 return "네온 없음";
 
             string result = GetColorString(glow.Color.RGB) +
@@ -1891,7 +1882,7 @@ namespace AccessCM2007
                     case '=':
 	                    try
 	                    {
-	                        string value = app.Eval(controlEvent).ToString();
+	                        app.Eval(controlEvent).ToString();
 	                    }
 	                    catch (COMException ex)
 	                    {

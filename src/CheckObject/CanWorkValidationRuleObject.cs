@@ -63,9 +63,8 @@ namespace AccessCM2007.CheckObject
                 if (string.IsNullOrEmpty(destFielddef.ValidationRule))
                     throw new CheckException("유효성 검사 규칙을 작성하지 않았습니다.");
 
-                Application dest_app = dest.Application;
                 // Only the learner's database is updated; the answer file is never written.
-                Database dest_db = dest_app.CurrentDb();
+                Database dest_db = dest.Application.CurrentDb();
 
                 string primaryName = string.Empty;
                 // The test row is found by the first primary key field, or by the first field when

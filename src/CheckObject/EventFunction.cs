@@ -57,9 +57,8 @@ namespace AccessCM2007.CheckObject
                 // Without an assembly name, Type.GetType searches only this assembly and mscorlib.
                 // The class must live in the EventFunctions namespace and have a public
                 // parameterless constructor, or null is returned.
-                IEventFunction obj = Activator.CreateInstance(Type.GetType(
+                return Activator.CreateInstance(Type.GetType(
                     "AccessCM2007.CheckObject.EventFunctions." + function)) as IEventFunction;
-                return obj;
             }
             catch
             {
