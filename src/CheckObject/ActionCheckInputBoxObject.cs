@@ -23,7 +23,7 @@ namespace AccessCM2007.CheckObject
 
             bool isCheckText = Convert.ToBoolean(args[0]);
             bool isCheckTitle = Convert.ToBoolean(args[1]);
-            string title = args[2];
+            string inputValue = args[2];
 
             try
             {
@@ -66,9 +66,9 @@ namespace AccessCM2007.CheckObject
                 }
 
                 // Both boxes get the same input, so later steps see identical data.
-                inputBoxes[0].Value = title;
+                inputBoxes[0].Value = inputValue;
                 inputBoxes[0].OK();
-                inputBoxes[1].Value = title;
+                inputBoxes[1].Value = inputValue;
                 inputBoxes[1].OK();
 
                 comment = string.Empty;

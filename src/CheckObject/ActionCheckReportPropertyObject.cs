@@ -84,11 +84,11 @@ namespace AccessCM2007.CheckObject
                 #region 열린 보고서 정보
                 // Values are read from the open report, so both files must have it open. A closed
                 // answer report counts as a grading failure, not a scenario error.
-                ACMDynamicReport srcOpenForm = srcReport.GetDynamicReport();
-                if (srcOpenForm == null)
+                ACMDynamicReport srcOpenReport = srcReport.GetDynamicReport();
+                if (srcOpenReport == null)
                     throw new CheckException(string.Format(EXCEPTION_MSG_NO_OPEN_REPORT, reportName));
-                ACMDynamicReport destOpenForm = destReport.GetDynamicReport();
-                if (destOpenForm == null)
+                ACMDynamicReport destOpenReport = destReport.GetDynamicReport();
+                if (destOpenReport == null)
                     throw new CheckException(string.Format(EXCEPTION_MSG_NO_OPEN_REPORT, reportName));
                 #endregion
 
@@ -103,10 +103,10 @@ namespace AccessCM2007.CheckObject
                         // comes from the same index.
                         string srcValue = typeof(ACMDynamicReport)    // Type
                             .GetProperty(PropNames[index])          //   ↘ 속성 이름, ItemNames[index]가 아니라 PropNames[index]
-                            .GetValue(srcOpenForm, null) as string; //         ↘ 열린 보고서 인스턴스
+                            .GetValue(srcOpenReport, null) as string; //         ↘ 열린 보고서 인스턴스
                         string destValue = typeof(ACMDynamicReport)
                             .GetProperty(PropNames[index])
-                            .GetValue(destOpenForm, null) as string;
+                            .GetValue(destOpenReport, null) as string;
 
                         // Plain string equality: null and empty differ, and there is no case or
                         // whitespace folding.

@@ -46,7 +46,7 @@ namespace AccessCM2007.CheckObject
                 // Filled by the runners below with the error text when a run fails.
                 string error = string.Empty;
 
-                string blockCode = string.Empty;
+                string argSuffix = string.Empty;
                 // Only these three events get "(0)" appended to the string that is run, as an
                 // argument for their handler. Other events run by name alone.
                 switch (controlEvent)
@@ -54,7 +54,7 @@ namespace AccessCM2007.CheckObject
                     case "BeforeUpdate":
                     case "OnExit":
                     case "OnDblClick":
-                        blockCode = "(0)";
+                        argSuffix = "(0)";
                         break;
                 }
 
@@ -90,14 +90,14 @@ namespace AccessCM2007.CheckObject
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_EVENT, formName, controlName, controlEvent));
                         // The answer's setting decides the suffix for the answer pass only; the
                         // learner pass below decides it from its own setting.
-                        string srcBlockCode = blockCode;
-                        if (AccessCM.IsNotEventProcedure(cevent)) srcBlockCode = string.Empty;
+                        string srcArgSuffix = argSuffix;
+                        if (AccessCM.IsNotEventProcedure(cevent)) srcArgSuffix = string.Empty;
                         Microsoft.Office.Interop.Access.Module formModule = srcForm.GetForm().Module;
                         // The form is selected first so that it is the active object when its
                         // module code runs.
                         src.Application.DoCmd.SelectObject(AcObjectType.acForm, formName);
                         // RunEvent returns true on failure, with the reason in error.
-                        if (AccessCM.RunEvent(src.Application, formModule, (cevent + srcBlockCode), out error))
+                        if (AccessCM.RunEvent(src.Application, formModule, (cevent + srcArgSuffix), out error))
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_SOURCE_EVENT_ERROR, controlName, controlEvent, error));
                         break;
                 }
@@ -125,10 +125,10 @@ namespace AccessCM2007.CheckObject
                             throw new CheckException(string.Format(EXCEPTION_MSG_NO_EVENT, controlName, controlEvent));
                         // The suffix is dropped only for the learner's side when its setting is
                         // not an event procedure.
-                        if (AccessCM.IsNotEventProcedure(cevent)) blockCode = string.Empty;
+                        if (AccessCM.IsNotEventProcedure(cevent)) argSuffix = string.Empty;
                         Microsoft.Office.Interop.Access.Module formModule = destForm.GetForm().Module;
                         dest.Application.DoCmd.SelectObject(AcObjectType.acForm, formName);
-                        if (AccessCM.RunEvent(dest.Application, formModule, (cevent + blockCode), out error))
+                        if (AccessCM.RunEvent(dest.Application, formModule, (cevent + argSuffix), out error))
                             throw new CheckException(string.Format(EXCEPTION_MSG_EVENT_ERROR, controlName, controlEvent, error));
                         break;
                 }

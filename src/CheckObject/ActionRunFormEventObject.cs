@@ -33,7 +33,7 @@ namespace AccessCM2007.CheckObject
             try
             {
                 string errorMsg = string.Empty;
-                string noEvenMsg = string.Empty;
+                string argSuffix = string.Empty;
                 // Procedures for these events take a Cancel argument, so "(0)" is appended to the
                 // call text.
                 switch (eventName)
@@ -41,7 +41,7 @@ namespace AccessCM2007.CheckObject
                     case "BeforeUpdate":
                     case "OnExit":
                     case "OnDblClick":
-                        noEvenMsg = "(0)";
+                        argSuffix = "(0)";
                         break;
                 }
 
@@ -73,13 +73,13 @@ namespace AccessCM2007.CheckObject
 
                         // The answer's setting decides the suffix for the answer call only; the
                         // examinee call below decides it from its own setting.
-                        string srcNoEvenMsg = noEvenMsg;
+                        string srcArgSuffix = argSuffix;
                         if (AccessCM.IsNotEventProcedure(src_eventProcStr))
-                            srcNoEvenMsg = string.Empty;
+                            srcArgSuffix = string.Empty;
 
                         Module srcModule = srcForm.GetForm().Module;
                         src.Application.DoCmd.SelectObject(AcObjectType.acForm, formName);
-                        if (AccessCM.RunEvent(src.Application, srcModule, src_eventProcStr + srcNoEvenMsg, out errorMsg))
+                        if (AccessCM.RunEvent(src.Application, srcModule, src_eventProcStr + srcArgSuffix, out errorMsg))
                             throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_SOURCE_EVENT_ERROR, formName, eventName, errorMsg));
                         break;
                 }
@@ -109,11 +109,11 @@ namespace AccessCM2007.CheckObject
                             throw new CheckException(string.Format(EXCEPTION_MSG_NO_EVENT, formName, eventName));
 
                         if (AccessCM.IsNotEventProcedure(dest_eventProcStr))
-                            noEvenMsg = string.Empty;
+                            argSuffix = string.Empty;
 
                         Module destModule = destForm.GetForm().Module;
                         dest.Application.DoCmd.SelectObject(AcObjectType.acForm, formName);
-                        if (AccessCM.RunEvent(dest.Application, destModule, dest_eventProcStr + noEvenMsg, out errorMsg))
+                        if (AccessCM.RunEvent(dest.Application, destModule, dest_eventProcStr + argSuffix, out errorMsg))
                             throw new CheckException(string.Format(EXCEPTION_MSG_EVENT_ERROR, formName, eventName, errorMsg));
                         break;
                 }

@@ -38,8 +38,7 @@ namespace AccessCM2007.CheckObject
 
             string tableName = args[0];
             string fieldName = args[1];
-            // This holds the value written into the field by the test, not a rule.
-            string validationRule = args[2];
+            string testValue = args[2];
             bool isSuccess = args[3] == "성공";
 
             try
@@ -88,16 +87,16 @@ namespace AccessCM2007.CheckObject
 
                     // The format is built in two passes. For a numeric key and a text field, table
                     // T, field F, value x and key 7 give "UPDATE [T] SET [F]='x' WHERE [K]=7;".
-                    string ufstr = "UPDATE [{0}] SET [{1}]=" + GetValueArgument(2, destFielddef) + " WHERE [{3}]=" + GetValueArgument(4, fieldDef) + ";";
-                    string ufq1 = string.Format(ufstr, tableName, fieldName, EscapeValue(validationRule), primaryName, EscapeValue(key));
+                    string updateFormat = "UPDATE [{0}] SET [{1}]=" + GetValueArgument(2, destFielddef) + " WHERE [{3}]=" + GetValueArgument(4, fieldDef) + ";";
+                    string testQuery = string.Format(updateFormat, tableName, fieldName, EscapeValue(testValue), primaryName, EscapeValue(key));
                     // An empty (Null) value is written back as NULL.
-                    string ufq2 = string.Format(val == null ? ufstr.Replace(GetValueArgument(2, destFielddef), "NULL") : ufstr, tableName, fieldName, EscapeValue(val), primaryName, EscapeValue(key));
+                    string restoreQuery = string.Format(val == null ? updateFormat.Replace(GetValueArgument(2, destFielddef), "NULL") : updateFormat, tableName, fieldName, EscapeValue(val), primaryName, EscapeValue(key));
                     try
                     {
                         // dbFailOnError makes a rule violation raise a COMException with nothing
                         // written. The restore runs only when the test value was accepted.
-                        dest_db.Execute(ufq1, RecordsetOptionEnum.dbFailOnError);
-                        dest_db.Execute(ufq2);
+                        dest_db.Execute(testQuery, RecordsetOptionEnum.dbFailOnError);
+                        dest_db.Execute(restoreQuery);
 
                         // Reaching here means the value was accepted, which fails when a rejection
                         // was expected. This CheckException is not caught by the COMException

@@ -22,7 +22,7 @@ namespace AccessCM2007.CheckObject
         /// <returns>관계에 대한 속성이 모두 일치하면 참, 그렇지 않으면 거짓</returns>
         public bool Check(ACMFile src, ACMFile dest, string[] args, out string comment)
         {
-            // Arguments: two table names, a relation name, then one flag per ItemNames entry, six
+            // Arguments: two table names, a field name, then one flag per ItemNames entry, six
             // in all.
             if (args.Length < 3 + ItemNames.Length)
             {
@@ -30,9 +30,9 @@ namespace AccessCM2007.CheckObject
             }
 
             // 테이블 정보
-            string src_table = args[0];
-            string dest_table = args[1];
-            string rel_name = args[2];
+            string foreign_table = args[0];
+            string table = args[1];
+            string field_name = args[2];
 
             // 속성 체크 여부
             bool[] is_checks = new bool[ItemNames.Length];
@@ -46,21 +46,21 @@ namespace AccessCM2007.CheckObject
             try
             {
                 // Access 개체 찾기
-                ACMRelation src_rel = src.FindRelation(dest_table, src_table, rel_name);
+                ACMRelation src_rel = src.FindRelation(table, foreign_table, field_name);
                 if (src_rel == null)
                 {
                     // A relation missing from the answer is bad check data and uses
                     // InvalidCheckDataException. One missing from the copy is a CheckException
                     // whose text becomes the feedback.
-                    throw new InvalidCheckDataException(String.Format(EXCEPTION_MSG_NO_SOURCE_RELATION, src_table, rel_name, dest_table));
+                    throw new InvalidCheckDataException(String.Format(EXCEPTION_MSG_NO_SOURCE_RELATION, foreign_table, field_name, table));
                 }
 
                 // Both lookups pass args[1] before args[0], so the answer and the copy are
                 // searched with the same argument order.
-                ACMRelation dest_rel = dest.FindRelation(dest_table, src_table, rel_name);
+                ACMRelation dest_rel = dest.FindRelation(table, foreign_table, field_name);
                 if (dest_rel == null)
                 {
-                    throw new CheckException(String.Format(EXCEPTION_MSG_NO_RELATION, src_table, rel_name, dest_table));
+                    throw new CheckException(String.Format(EXCEPTION_MSG_NO_RELATION, foreign_table, field_name, table));
                 }
 
                 // 속성 체크
@@ -82,7 +82,7 @@ namespace AccessCM2007.CheckObject
                             // gives "...항상 참조 무결성 유지를 설정하지 않았습니다."
                             throw new CheckException(String.Format(
                                 EXCEPTION_MSG_PROPERTY_VALUE_INVALID,
-                                new object[] { src_table, rel_name, dest_table, ItemNames[i], src_value ? EXCEPTION_INVALID_YES : EXCEPTION_INVALID_NO }));
+                                new object[] { foreign_table, field_name, table, ItemNames[i], src_value ? EXCEPTION_INVALID_YES : EXCEPTION_INVALID_NO }));
                         }
                     }
                 }
@@ -189,14 +189,14 @@ namespace AccessCM2007.CheckObject
                     throw new CheckException(String.Format(EXCEPTION_MSG_NO_QUERY, query_name));
                 }
 
-                string f1 = string.Empty;
-                string f2 = string.Empty;
-                // f1 is the marked answer text and f2 the marked copy text. The message shows the
-                // copy first, then the answer, and both carry <span> markup.
-                if (!IsEqualQuery(src_query_def.SQL, dest_query_def.SQL, out f1, out f2))
+                string src_text = string.Empty;
+                string dest_text = string.Empty;
+                // src_text is the marked answer text and dest_text the marked copy text. The
+                // message shows the copy first, then the answer, and both carry <span> markup.
+                if (!IsEqualQuery(src_query_def.SQL, dest_query_def.SQL, out src_text, out dest_text))
                 {
                     throw new CheckException(
-                        string.Format(EXCEPTION_MSG_INVALID_QUERY, query_name, f2, f1));
+                        string.Format(EXCEPTION_MSG_INVALID_QUERY, query_name, dest_text, src_text));
                 }
 
                 comment = String.Empty;
@@ -218,7 +218,7 @@ namespace AccessCM2007.CheckObject
         bool IsEqualQuery(string _srcQuery, string _destQuery, out string _szSrcText, out string _szDestText)
         {
             // Set to true on the first difference found; the method returns its negation.
-            bool isValid = false;
+            bool isDifferent = false;
             StringBuilder sbSrc = new StringBuilder();
             StringBuilder sbDest = new StringBuilder();
 
@@ -243,7 +243,7 @@ namespace AccessCM2007.CheckObject
                 if (szSrcQuerys[i] != szDestQuerys[i])
                 {
                     sbDest.Append(string.Format("<span>{0}</span> ", szDestQuerys[i]));
-                    isValid = true;
+                    isDifferent = true;
                 }
                 else
                     sbDest.Append(string.Format("{0} ", szDestQuerys[i]));
@@ -257,11 +257,11 @@ namespace AccessCM2007.CheckObject
             {
                 for (int i = szSrcQuerys.Length; i < szDestQuerys.Length; i++)
                     sbDest.Append(string.Format("<span>{0}</span> ", szDestQuerys[i]));
-                isValid = true;
+                isDifferent = true;
             }
             _szSrcText = sbSrc.ToString();
             _szDestText = sbDest.ToString();
-            return !isValid;
+            return !isDifferent;
         }
 
         /// <summary>
@@ -487,7 +487,7 @@ namespace AccessCM2007.CheckObject
             {
                 is_checks[i] = Convert.ToBoolean(args[i + 1]);
             }
-            string Extra = args[1 + ItemNames.Length];
+            string fail_message = args[1 + ItemNames.Length];
 
             try
             {
@@ -528,7 +528,7 @@ namespace AccessCM2007.CheckObject
             {
                 // A non-empty custom message replaces every copy-side failure text, including a
                 // missing form.
-                comment = (!String.IsNullOrEmpty(Extra))? Extra :ex.Message;
+                comment = (!String.IsNullOrEmpty(fail_message))? fail_message :ex.Message;
                 return false;
             }
         }
@@ -738,7 +738,7 @@ namespace AccessCM2007.CheckObject
 
             try
             {
-                bool bChange = false;
+                bool by_caption = false;
                 ACMForm src_form = src.GetForm(form_name);
                 if (src_form == null)
                 {
@@ -757,7 +757,7 @@ namespace AccessCM2007.CheckObject
                 {
                     // Reset for each control, so a caption match for one control does not carry
                     // over to the next.
-                    bChange = false;
+                    by_caption = false;
                     // A name is tried first as a control name in the answer, then as a caption.
                     // The copy is searched by the same key the answer matched on and is never
                     // tried by the other key.
@@ -769,13 +769,13 @@ namespace AccessCM2007.CheckObject
                         {
                             throw new InvalidCheckDataException(String.Format(EXCEPTION_MSG_NO_SOURCE_CONTROL, form_name, control_name));
                         }
-                        bChange = true;
+                        by_caption = true;
                     }
-                    ACMControl dest_control = (!bChange)? dest_form.GetControl(control_name) : dest_form.GetControlByCaption(control_name);
+                    ACMControl dest_control = (!by_caption)? dest_form.GetControl(control_name) : dest_form.GetControlByCaption(control_name);
                     if (dest_control == null)
                     {
                         // The message names the key that was used, either control name or caption.
-                        throw new CheckException(String.Format((!bChange) ? EXCEPTION_MSG_NO_CONTROL : EXCEPTION_MSG_NO_CONTROL_CAPTION, form_name, control_name));
+                        throw new CheckException(String.Format((!by_caption) ? EXCEPTION_MSG_NO_CONTROL : EXCEPTION_MSG_NO_CONTROL_CAPTION, form_name, control_name));
                     }
                     // 속성 체크
                     for (int i = 0; i < is_checks.Length; ++i)
@@ -1048,7 +1048,7 @@ namespace AccessCM2007.CheckObject
 
             try
             {
-                bool bChange = false;
+                bool by_caption = false;
                 ACMForm src_form = src.GetForm(form_name);
                 if (src_form == null)
                 {
@@ -1066,7 +1066,7 @@ namespace AccessCM2007.CheckObject
                 string[] controls = control_names.Split(',');
                 foreach (string control_name in controls)
                 {
-                    bChange = false;
+                    by_caption = false;
                     ACMControl src_control = src_form.GetControl(control_name);
                     if (src_control == null)
                     {
@@ -1075,12 +1075,12 @@ namespace AccessCM2007.CheckObject
                         {
                             throw new InvalidCheckDataException(String.Format(EXCEPTION_MSG_NO_SOURCE_CONTROL, form_name, control_name));
                         }
-                        bChange = true;
+                        by_caption = true;
                     }   
-                    ACMControl dest_control = (!bChange)? dest_form.GetControl(control_name) : dest_form.GetControlByCaption(control_name);
+                    ACMControl dest_control = (!by_caption)? dest_form.GetControl(control_name) : dest_form.GetControlByCaption(control_name);
                     if (dest_control == null)
                     {
-                        throw new CheckException(String.Format((!bChange) ? EXCEPTION_MSG_NO_CONTROL : EXCEPTION_MSG_NO_CONTROL_CAPTION, form_name, control_name));
+                        throw new CheckException(String.Format((!by_caption) ? EXCEPTION_MSG_NO_CONTROL : EXCEPTION_MSG_NO_CONTROL_CAPTION, form_name, control_name));
                     }
                     // 속성 체크
                     for (int i = 0; i < is_checks.Length; ++i)
@@ -1299,13 +1299,13 @@ namespace AccessCM2007.CheckObject
         /// </summary>
         /// <param name="src">비교 대상의 정답</param>
         /// <param name="dest">비교 대상의 사본</param>
-        /// <param name="args">0: 폼 이름, 1: 컨트롤 이름, 2: 이벤트, 3: 바꿀 컨트롤 이름, 4: 바뀐 값</param>
+        /// <param name="args">0: 폼 이름, 1: 컨트롤 이름, 2: 이벤트, 3: 검사 기능, 4: 검사 기능의 인자</param>
         /// <param name="comment">반환되는 검사 결과 메시지</param>
         /// <returns>폼 안에 있는 컨트롤이 이벤트를 정상적으로 수행하면 참, 그렇지 않으면 거짓</returns>
         public bool Check(ACMFile src, ACMFile dest, string[] args, out string comment)
         {
-            // Arguments: form name, control name, event property name, name of the control to
-            // inspect afterwards, and its expected value.
+            // Arguments: form name, control name, event property name, then the EventFunction
+            // check to run afterwards (such as "폼 열기") and its comma-separated arguments.
             if (args.Length < 5)
             {
                 throw new InvalidCheckDataException("인자 개수가 부족합니다.");
@@ -1318,13 +1318,13 @@ namespace AccessCM2007.CheckObject
             string control_name = args[1];
 
             //이벤트
-            string Event = args[2];
+            string event_name = args[2];
 
-            //바꿀 컨트롤 이름
-            string control_name2 = args[3];
+            //검사 기능
+            string check_function = args[3];
 
-            //바뀐 값
-            string value = args[4];
+            //검사 기능의 인자
+            string check_args = args[4];
 
             try
             {
@@ -1353,18 +1353,18 @@ namespace AccessCM2007.CheckObject
                     throw new CheckException(String.Format(EXCEPTION_MSG_NO_CONTROL, form_name, control_name));
                 }
 
-                // Event must be the exact name of a string property of ACMControl. GetProperty
+                // event_name must be the exact name of a string property of ACMControl. GetProperty
                 // returns null for an unknown name, and the call then throws
                 // NullReferenceException, which the CheckException handler does not catch.
-                string strEvent = typeof(ACMControl).GetProperty(Event).GetValue(dest_control, null) as string;
+                string strEvent = typeof(ACMControl).GetProperty(event_name).GetValue(dest_control, null) as string;
 
                 // An empty or missing handler property is reported as an event that was not
                 // written.
                 if (string.IsNullOrEmpty(strEvent))
                 {
-                    throw new CheckException(String.Format(EXCEPTION_MSG_NO_EVENT, control_name, Event));
+                    throw new CheckException(String.Format(EXCEPTION_MSG_NO_EVENT, control_name, event_name));
                 }
-                switch(Event)
+                switch(event_name)
                 {
                     case "OnDblClick":
                         // Only OnDblClick gets an argument of 0 appended to the text handed to
@@ -1383,20 +1383,20 @@ namespace AccessCM2007.CheckObject
                 Form dest_Acc_form = dest.Application.Forms[0];
                 Module dest_Module = dest_Acc_form.Module;
 
-                string sRun = string.Empty;
-                // A true result from RunEvent is treated as a failure, with sRun as the error
+                string run_error = string.Empty;
+                // A true result from RunEvent is treated as a failure, with run_error as the error
                 // text.
-                if (AccessCM.RunEvent(dest.Application, dest_Module, strEvent, out sRun))
+                if (AccessCM.RunEvent(dest.Application, dest_Module, strEvent, out run_error))
                 {
                     throw new CheckException(
-                        String.Format(EXCEPTION_MSG_EVENT_ERROR, control_name, Event, sRun));
+                        String.Format(EXCEPTION_MSG_EVENT_ERROR, control_name, event_name, run_error));
                 }
 
 
                 string err;
-                // After the event runs, EventFunction.Check tests control_name2 against value in
+                // After the event runs, EventFunction.Check runs check_function with check_args in
                 // the open application, and its error text becomes the feedback.
-                if (!EventFunction.Check(dest.Application, control_name2, value, out err))
+                if (!EventFunction.Check(dest.Application, check_function, check_args, out err))
                 {
                     throw new CheckException(err);
                 }
