@@ -194,7 +194,7 @@ namespace AccessCM2007
             Dispose(false);
         }
 
-        #region IDisposable impremention
+        #region IDisposable implementation
 
         public void Dispose()
         {

@@ -2113,12 +2113,12 @@ namespace AccessCM2007
                     {
 
 
-                        IInputBox InputBoxBox = CMEXT.FindInputBox(IntPtr.Zero);
-                        if (InputBoxBox != null)
+                        IInputBox inputBox = CMEXT.FindInputBox(IntPtr.Zero);
+                        if (inputBox != null)
                         {
-                            if (InputBoxBox.Caption == "다른 이름으로 저장")
+                            if (inputBox.Caption == "다른 이름으로 저장")
                             {
-                                InputBoxBox.OK();
+                                inputBox.OK();
 
                                 app.VBE.ActiveVBProject.VBComponents.Remove(comp);
 

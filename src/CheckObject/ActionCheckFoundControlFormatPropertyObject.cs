@@ -225,8 +225,8 @@ namespace AccessCM2007.CheckObject
 
                 // Paths read "FORMS!form!control" or "REPORTS!report!control". Index 1 is the
                 // object name and the last segment is the control.
-                string[] foundSrcControlName = HasControlObject.FoundSourceControlName.Split('!');
-                string[] foundDestControlName = HasControlObject.FoundTargetControlName.Split('!');
+                string[] srcControlPath = HasControlObject.FoundSourceControlName.Split('!');
+                string[] destControlPath = HasControlObject.FoundTargetControlName.Split('!');
 
                 ACMControl srcControl = null;
                 ACMControl destControl = null;
@@ -234,41 +234,41 @@ namespace AccessCM2007.CheckObject
                 // The kind is read from the answer path only, and the examinee path is assumed to
                 // use the same layout. Answer lookups come before examinee lookups, so a broken
                 // answer file is reported first.
-                switch (foundSrcControlName[0])
+                switch (srcControlPath[0])
                 {
                     case "FORMS":
-                        ACMForm form = src.GetForm(foundSrcControlName[1]);
+                        ACMForm form = src.GetForm(srcControlPath[1]);
                         if (form == null)
-                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_FORM, foundSrcControlName[1]));
+                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_FORM, srcControlPath[1]));
 
-                        ACMForm destForm = dest.GetForm(foundDestControlName[1]);
+                        ACMForm destForm = dest.GetForm(destControlPath[1]);
                         if (destForm == null)
-                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_FORM, foundDestControlName[1]));
+                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_FORM, destControlPath[1]));
 
-                        srcControl = form.GetControl(foundSrcControlName.Last());
+                        srcControl = form.GetControl(srcControlPath.Last());
                         if (srcControl == null)
-                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_CONTROL, string.Format("'{0}' 폼의 '{1}'", foundSrcControlName[1], foundSrcControlName[2])));
+                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_CONTROL, string.Format("'{0}' 폼의 '{1}'", srcControlPath[1], srcControlPath[2])));
 
-                        destControl = destForm.GetControl(foundDestControlName.Last());
+                        destControl = destForm.GetControl(destControlPath.Last());
                         if (destControl == null)
-                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_CONTROL, string.Format("'{0}' 폼의 '{1}'", foundDestControlName[1], foundDestControlName[2])));
+                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_CONTROL, string.Format("'{0}' 폼의 '{1}'", destControlPath[1], destControlPath[2])));
                         break;
                     case "REPORTS":
-                        ACMReport report = src.GetReport(foundSrcControlName[1]);
+                        ACMReport report = src.GetReport(srcControlPath[1]);
                         if (report == null)
-                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_REPORT, foundSrcControlName[1]));
+                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_REPORT, srcControlPath[1]));
 
-                        ACMReport destReport = dest.GetReport(foundDestControlName[1]);
+                        ACMReport destReport = dest.GetReport(destControlPath[1]);
                         if (destReport == null)
-                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_REPORT, foundDestControlName[1]));
+                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_REPORT, destControlPath[1]));
 
-                        srcControl = report.GetControl(foundSrcControlName.Last());
+                        srcControl = report.GetControl(srcControlPath.Last());
                         if (srcControl == null)
-                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_CONTROL, string.Format("'{0}' 보고서의 '{1}'", foundSrcControlName[1], foundSrcControlName[2])));
+                            throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_NO_SOURCE_CONTROL, string.Format("'{0}' 보고서의 '{1}'", srcControlPath[1], srcControlPath[2])));
 
-                        destControl = destReport.GetControl(foundDestControlName.Last());
+                        destControl = destReport.GetControl(destControlPath.Last());
                         if (destControl == null)
-                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_CONTROL, string.Format("'{0}' 보고서의 '{1}'", foundDestControlName[1], foundDestControlName[2])));
+                            throw new CheckException(string.Format(EXCEPTION_MSG_NO_CONTROL, string.Format("'{0}' 보고서의 '{1}'", destControlPath[1], destControlPath[2])));
                         break;
                     default:
                         throw new InvalidCheckDataException(string.Format(EXCEPTION_MSG_INVALID_DATA, HasControlObject.FoundSourceControlName));

@@ -222,41 +222,41 @@ namespace AccessCM2007.CheckObject
             StringBuilder sbSrc = new StringBuilder();
             StringBuilder sbDest = new StringBuilder();
 
-            string[] szSrcQuerys = SplitQuery(_srcQuery);
-            string[] szDestQuerys = SplitQuery(_destQuery);
-            for (int i = 0; i < szSrcQuerys.Length; i++)
+            string[] szSrcTokens = SplitQuery(_srcQuery);
+            string[] szDestTokens = SplitQuery(_destQuery);
+            for (int i = 0; i < szSrcTokens.Length; i++)
             {
                 // When the copy runs out first, the remaining answer tokens are marked in the
                 // answer text, and the copy text keeps only what was built so far. Example: answer
                 // "SELECT a FROM t" with copy "SELECT a" gives answer text "SELECT a
                 // <span>FROM</span> <span>t</span> " and copy text "SELECT a ".
-                if (i >= szDestQuerys.Length)
+                if (i >= szDestTokens.Length)
                 {
-                    for (int j = i; j < szSrcQuerys.Length; j++)
-                        sbSrc.Append(string.Format("<span>{0}</span> ", szSrcQuerys[j]));
+                    for (int j = i; j < szSrcTokens.Length; j++)
+                        sbSrc.Append(string.Format("<span>{0}</span> ", szSrcTokens[j]));
                     _szSrcText = sbSrc.ToString();
                     _szDestText = sbDest.ToString();
                     return false;
                 }
                 // String inequality is ordinal and case-sensitive, so "select" and "SELECT" count
                 // as different.
-                if (szSrcQuerys[i] != szDestQuerys[i])
+                if (szSrcTokens[i] != szDestTokens[i])
                 {
-                    sbDest.Append(string.Format("<span>{0}</span> ", szDestQuerys[i]));
+                    sbDest.Append(string.Format("<span>{0}</span> ", szDestTokens[i]));
                     isDifferent = true;
                 }
                 else
-                    sbDest.Append(string.Format("{0} ", szDestQuerys[i]));
+                    sbDest.Append(string.Format("{0} ", szDestTokens[i]));
                 // Mismatches are marked only in the copy text; the answer text shows each answer
                 // token as is.
-                sbSrc.Append(string.Format("{0} ", szSrcQuerys[i]));
+                sbSrc.Append(string.Format("{0} ", szSrcTokens[i]));
             }
 
             // Extra trailing copy tokens are marked in the copy text and count as a difference.
-            if (szSrcQuerys.Length < szDestQuerys.Length)
+            if (szSrcTokens.Length < szDestTokens.Length)
             {
-                for (int i = szSrcQuerys.Length; i < szDestQuerys.Length; i++)
-                    sbDest.Append(string.Format("<span>{0}</span> ", szDestQuerys[i]));
+                for (int i = szSrcTokens.Length; i < szDestTokens.Length; i++)
+                    sbDest.Append(string.Format("<span>{0}</span> ", szDestTokens[i]));
                 isDifferent = true;
             }
             _szSrcText = sbSrc.ToString();
